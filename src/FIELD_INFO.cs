@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Microsoft.VisualC;
+using scdriverNative;
 
 /// <summary>
 /// Fixed 172-byte sequential layout must match the native record, since the stream member is

@@ -38,7 +38,7 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         static unsafe ObbetecCommand()
         {
-            scdriver_callback = (void*)scdriverNative.Module1.@new(4u);
+            scdriver_callback = (void*)Module1.@new(4u);
             bool valid = false;
             try
             {
@@ -54,7 +54,7 @@ namespace Obbetec.Data.ObbetecClient
             finally
             {
                 // The cell is freed only when an exception escaped before valid was set.
-                if (!valid) scdriverNative.Module1.delete(scdriver_callback);
+                if (!valid) Module1.delete(scdriver_callback);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Obbetec.Data.ObbetecClient
             {
                 try
                 {
-                    scdriverNative.Module1.IScdriverConnection_Cancel(connection.sdkConnection);
+                    Module1.IScdriverConnection_Cancel(connection.sdkConnection);
                 }
                 catch (ServerException) { }
             }
@@ -310,7 +310,7 @@ namespace Obbetec.Data.ObbetecClient
             ServerException ex = null;
             try
             {
-                scdriverNative.Module1.QueryDone(connection.sdkConnection);
+                Module1.QueryDone(connection.sdkConnection);
                 ActiveReader.ReadFields();
                 msg = (UInt32)WM_ASYNC_EXECUTE_DONE;
             }
@@ -323,7 +323,7 @@ namespace Obbetec.Data.ObbetecClient
                 asyncErrorMessage = ex.Message;
             }
             connection.ChangeState(ConnectionState.Open);
-            scdriverNative.Module1.PostMessageA(windowHandle, msg, 0, 0);
+            Module1.PostMessageA((HWND__*)windowHandle, msg, 0, 0);
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         private static unsafe void ScdriverQueryDoneCallback(void* conn, void* _userData)
         {
-            scdriverNative.Module1._ResetConnectionStateCallback(conn, scdriverNative.CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE);
+            Module1._ResetConnectionStateCallback(conn, scdriverNative.CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE);
             GCHandle h = (GCHandle)(IntPtr)(*(int*)_userData);
             ((ObbetecCommand)h.Target).Fire_QueryDone();
             
@@ -352,7 +352,7 @@ namespace Obbetec.Data.ObbetecClient
             GCHandle handle = (GCHandle)(IntPtr)(*(int*)_userData);       
             handle.Free();
             *(int*)_userData = 0;
-            scdriverNative.Module1.delete(_userData);
+            Module1.delete(_userData);
         }
 
         private void Fire_QueryDone()
@@ -372,7 +372,7 @@ namespace Obbetec.Data.ObbetecClient
             else
                 msg = (UInt32)WM_ASYNC_EXECUTE_ERROR;
             connection.ChangeState(ConnectionState.Open);
-            scdriverNative.Module1.PostMessageA(windowHandle, msg, 0, 0);
+            Module1.PostMessageA((HWND__*)windowHandle, msg, 0, 0);
             if (!asyncResult.EndInvokeCalled)
                 d.EndInvoke(ar);
         }

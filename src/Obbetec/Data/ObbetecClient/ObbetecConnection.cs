@@ -24,7 +24,7 @@ namespace Obbetec.Data.ObbetecClient
         private ConnectionLanguage language;
 
         /// <summary>
-        /// Points to a 4-byte native cell that holds the address of the native connection object;
+        /// Points to a pointer-sized native cell that holds the address of the native connection object;
         /// null until Open and after Close.
         /// </summary>
         unsafe internal scdriverNative.CConnection* sdkConnection;
@@ -69,9 +69,9 @@ namespace Obbetec.Data.ObbetecClient
             scdriverNative.CConnection* connection = sdkConnection;
             if (connection != null)
             {
-                scdriverNative.Module1.ScdriverConnectionDtor((void*)(*(int*)connection));
-                scdriverNative.Module1.scdriver_free((void*)(*(int*)connection));
-                scdriverNative.Module1.scdriver_free((void*)connection);
+                Module1.dtor(*(void**)connection);
+                Module1.free(*(void**)connection);
+                Module1.free((void*)connection);
             }
             sdkConnection = null;
         }
@@ -198,25 +198,25 @@ namespace Obbetec.Data.ObbetecClient
 
                 if (sdkConnection == null)
                 {
-                    // The outer cell holds one 32-bit address of the native object sized by
+                    // The outer cell holds one pointer-sized address of the native object sized by
                     // _GetSize.
-                    CConnection* connection = (CConnection*)scdriverNative.Module1.scdriver_malloc(4u);
+                    CConnection* connection = (CConnection*)Module1.malloc((uint)sizeof(void*));
                     bool valid = false;
                     try
                     {
                         if (connection != null)
                         {
                             new scdriverNative.Dependency();
-                            void* pScdriver = scdriverNative.Module1.scdriver_malloc((uint)scdriverNative.Module1._GetSize());
-                            *(int*)connection = (int)pScdriver;
-                            scdriverNative.Module1.ScdriverConnectionCtor(pScdriver);
+                            void* pScdriver = Module1.malloc((uint)Module1._GetSize());
+                            *(void**)connection = pScdriver;
+                            Module1.ctor(pScdriver);
                         }
                         valid = true;
                     }
                     finally
                     {
                         if (!valid)
-                            scdriverNative.Module1.scdriver_free((void*)connection);
+                            Module1.free((void*)connection);
                     }
                     sdkConnection = connection;
                 }
@@ -226,7 +226,7 @@ namespace Obbetec.Data.ObbetecClient
                 {
                     try
                     {
-                        scdriverNative.Module1.IScdriverConnection_Open(sdkConnection, asHost.Value, Port, Instance);
+                        Module1.IScdriverConnection_Open(sdkConnection, asHost.Value, Port, Instance);
                         state = ConnectionState.Open;
                         opened = true;
                     }
@@ -256,7 +256,7 @@ namespace Obbetec.Data.ObbetecClient
             try
             {
                 if (sdkConnection != null)
-                    scdriverNative.Module1.IScdriverConnection_Close(sdkConnection);
+                    Module1.IScdriverConnection_Close(sdkConnection);
             }
             catch (ServerException) { }
 
@@ -265,9 +265,9 @@ namespace Obbetec.Data.ObbetecClient
             scdriverNative.CConnection* connection = sdkConnection;
             if (connection != null)
             {
-                scdriverNative.Module1.ScdriverConnectionDtor((void*)(*(int*)connection));
-                scdriverNative.Module1.scdriver_free((void*)(*(int*)connection));
-                scdriverNative.Module1.scdriver_free((void*)connection);
+                Module1.dtor(*(void**)connection);
+                Module1.free(*(void**)connection);
+                Module1.free((void*)connection);
             }
             sdkConnection = null;
         }

@@ -7,7 +7,7 @@ namespace Obbetec.Data.ObbetecClient
 	/// <summary>
 	/// Class for obtaining a read-only, forward only, stream of data from a Obbetec server.
 	/// </summary>
-	public class ObbetecDataReader : DbDataReader
+	public partial class ObbetecDataReader : DbDataReader
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="T:ObbetecDataReader"/> class.
@@ -32,8 +32,8 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				// Release order: run the destructor, free the inner block, then free the recordset
 				// itself. Clearing the pointer makes a second call do nothing.
-				Module1.CRecordset_dtor(*(int*)_sdkRecordset);
-				Module1.delete(*(int*)_sdkRecordset);
+				Module1.CRecordset_dtor(*(void**)_sdkRecordset);
+				Module1.delete(*(void**)_sdkRecordset);
 				Module1.delete((void*)_sdkRecordset);
 				sdkRecordset = null;
 			}
@@ -563,8 +563,8 @@ namespace Obbetec.Data.ObbetecClient
 				_sdkRecordset = sdkRecordset;
 				if (_sdkRecordset != null)
 				{
-					Module1.CRecordset_dtor(*(int*)_sdkRecordset);
-					Module1.delete(*(int*)_sdkRecordset);
+					Module1.CRecordset_dtor(*(void**)_sdkRecordset);
+					Module1.delete(*(void**)_sdkRecordset);
 					Module1.delete((void*)_sdkRecordset);
 					sdkRecordset = null;
 				}
@@ -683,7 +683,7 @@ namespace Obbetec.Data.ObbetecClient
 			}
 		}
 
-		private unsafe scdriverNative.CRecordset* sdkRecordset;
+		internal unsafe scdriverNative.CRecordset* sdkRecordset;
 		private bool isClosed;
 		private int fieldCount;
 		private int vfieldCount;

@@ -24,6 +24,8 @@ namespace Obbetec.Data.ObbetecClient
         BigInt = 0x8001,
         Int = 3,
         SmallInt = 2,
-        TinyInt = 2
+        TinyInt = 2,
+        DateTimeOffset = 0x8005,
+        TimeStamp = 0x8006
     }
 }

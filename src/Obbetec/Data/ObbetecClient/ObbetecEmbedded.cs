@@ -14,9 +14,9 @@ namespace Obbetec.Data.ObbetecClient
 		
 		public unsafe ObbetecEmbedded()
 		{
-			// A 4-byte cell that will hold the native object's address as an int; sdkEmbedded ends
+			// A pointer-sized cell that will hold the native object's address; sdkEmbedded ends
 			// up pointing at this cell, not at the object.
-			CEmbeddedDB* ptr = (CEmbeddedDB*) Marshal.AllocHGlobal ( 4 );
+			CEmbeddedDB* ptr = (CEmbeddedDB*) Marshal.AllocHGlobal ( sizeof ( void* ) );
 			bool constructed = false;
 		
 			try
@@ -25,10 +25,10 @@ namespace Obbetec.Data.ObbetecClient
 				{
 							
 					Dependency marker = new Dependency();	
-					sdkEmbedded = ( CEmbeddedDB* ) Marshal.AllocHGlobal ( CEmbeddedDB.GetSize() );
-					*(int*) ptr = (int) sdkEmbedded;
+					sdkEmbedded = ( CEmbeddedDB* ) Marshal.AllocHGlobal ( Module1.CEmbeddedDB_GetSize() );
+					*(void**) ptr = sdkEmbedded;
 
-					CEmbeddedDB.ctor( ( void* ) sdkEmbedded );	
+					Module1.CEmbeddedDB_ctor( ( void* ) sdkEmbedded );	
 					// From here on, a release reads the object address out of the cell, frees that
 					// block, then frees the cell.
 					sdkEmbedded = ptr;
@@ -50,7 +50,7 @@ namespace Obbetec.Data.ObbetecClient
 		{
 			if ( sdkEmbedded != null )
 			{
-				Marshal.FreeHGlobal ( (System.IntPtr) ( * ( int* ) sdkEmbedded ) );
+				Marshal.FreeHGlobal ( (System.IntPtr) ( * ( void** ) sdkEmbedded ) );
 				Marshal.FreeHGlobal ( ( System.IntPtr ) sdkEmbedded );			
 			}
 		}
@@ -106,7 +106,7 @@ namespace Obbetec.Data.ObbetecClient
 				CEmbeddedDB* tmp = sdkEmbedded;
 				if ( tmp != null ) 
 				{
-					Marshal.FreeHGlobal ( (System.IntPtr) ( * ( int* ) tmp ) );
+					Marshal.FreeHGlobal ( (System.IntPtr) ( * ( void** ) tmp ) );
 					Marshal.FreeHGlobal ( ( System.IntPtr ) tmp );			
 					// Nulled so a second Dispose frees nothing twice.
 					sdkEmbedded = null;

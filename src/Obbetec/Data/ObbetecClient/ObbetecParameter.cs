@@ -2,12 +2,13 @@ namespace Obbetec.Data.ObbetecClient
 {
 	using System;
 	using System.Data;
+	using System.Data.Common;
 
 	/// <summary>
 	/// Collects elements of information necessary to represent something resembling
 	/// a procedure argument.
 	/// </summary>
-	public class ObbetecParameter : IDataParameter
+	public class ObbetecParameter : DbParameter
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="T:ObbetecParameter"/> class
@@ -119,7 +120,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// Gets or sets the type of the db.
 		/// </summary>
 		/// <value>The type of the db.</value>
-		public virtual DbType DbType
+		public override DbType DbType
 		{
 			get
 			{
@@ -184,7 +185,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// Gets or sets the parameter direction.
 		/// </summary>
 		/// <value>The direction.</value>
-		public virtual ParameterDirection Direction
+		public override ParameterDirection Direction
 		{
 			get
 			{
@@ -202,11 +203,15 @@ namespace Obbetec.Data.ObbetecClient
 		/// Gets a value indicating whether the parameter is nullable.
 		/// </summary>
 		/// <value><c>true</c> if this instance is nullable; otherwise, <c>false</c>.</value>
-		public virtual bool IsNullable
+		public override bool IsNullable
 		{
 			get
 			{
 				return _isNullable;
+			}
+			set
+			{
+				_isNullable = value;
 			}
 		}
 		
@@ -214,7 +219,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// Gets or sets the name of the parameter.
 		/// </summary>
 		/// <value>The name of the parameter.</value>
-		public virtual string ParameterName
+		public override string ParameterName
 		{
 			get
 			{
@@ -230,7 +235,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// Gets or sets the name of the source column.
 		/// </summary>
 		/// <value>The name of the source column.</value>
-		public virtual string SourceColumn
+		public override string SourceColumn
 		{
 			get
 			{
@@ -246,7 +251,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// Gets or sets the version of the source.
 		/// </summary>
 		/// <value>The version of the source.</value>
-		public virtual DataRowVersion SourceVersion
+		public override DataRowVersion SourceVersion
 		{
 			get
 			{
@@ -263,7 +268,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// from the Value object's true type.
 		/// </summary>
 		/// <value>The value.</value>
-		public virtual object Value
+		public override object Value
 		{
 			get
 			{
@@ -337,5 +342,46 @@ namespace Obbetec.Data.ObbetecClient
 		private byte _precision;
 		private byte _scale;
 		private DataRowVersion _srcVersion;
+
+		/// <summary>
+		/// Gets or sets the maximum size of the value, in bytes.
+		/// </summary>
+		public override int Size
+		{
+			get
+			{
+				return _size;
+			}
+			set
+			{
+				_size = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets whether the source column is nullable.
+		/// </summary>
+		public override bool SourceColumnNullMapping
+		{
+			get
+			{
+				return _srcColumnNullMapping;
+			}
+			set
+			{
+				_srcColumnNullMapping = value;
+			}
+		}
+
+		/// <summary>
+		/// Resets the type to the default, so that the next Value infers it.
+		/// </summary>
+		public override void ResetDbType()
+		{
+			_dbType = DbType.Object;
+			_obbetecType = ObbetecDbType.Null;
+		}
+
+		private bool _srcColumnNullMapping;
 	}
 }

@@ -3,7 +3,7 @@ namespace Obbetec.Data.ObbetecClient
     /// <summary>
     /// Empty class with no members or behaviour of its own.
     /// </summary>
-    class UnsupportedDataType
+    class UnsupportedDataType : System.Exception
     {
     }
 }

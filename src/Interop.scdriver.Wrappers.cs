@@ -1,0 +1,47 @@
+using System;
+
+internal partial class Module1 {
+    // C++ operator new.
+    internal static unsafe void* @new(uint size) {
+        return malloc(size);
+    }
+
+    // FIELD_INFO's copy constructor: the record is copied whole.
+    internal static unsafe void atx(FIELD_INFO* target, FIELD_INFO* source) {
+        Buffer.MemoryCopy(source, target, 172, 172);
+    }
+
+    // CFieldStream's destructor: the stream's storage belongs to its recordset, so nothing is
+    // freed here.
+    internal static unsafe void bml(scdriverNative.CFieldStream* stream) {
+    }
+
+    internal static unsafe void IScdriverConnection_Open(scdriverNative.CConnection* connection, sbyte* host, int port, int instance) {
+        scdriverNative._node_exception node;
+        RegisterExceptionHandler(InitializeExceptionNode(&node));
+        _Connect(*(void**)connection, host, port, instance);
+        ThrowIfServerError(&node);
+    }
+
+    internal static unsafe void IScdriverConnection_Close(scdriverNative.CConnection* connection) {
+        scdriverNative._node_exception node;
+        RegisterExceptionHandler(InitializeExceptionNode(&node));
+        _Close(*(void**)connection);
+        ThrowIfServerError(&node);
+    }
+
+    internal static unsafe void IScdriverConnection_Cancel(scdriverNative.CConnection* connection) {
+        scdriverNative._node_exception node;
+        RegisterExceptionHandler(InitializeExceptionNode(&node));
+        _Cancel(*(void**)connection);
+        ThrowIfServerError(&node);
+    }
+
+    // Reports the error, if any, of the connection's last asynchronous batch.
+    internal static unsafe void QueryDone(scdriverNative.CConnection* connection) {
+        scdriverNative._node_exception node;
+        RegisterExceptionHandler(InitializeExceptionNode(&node));
+        _GetCompletionStatus(*(void**)connection);
+        ThrowIfServerError(&node);
+    }
+}

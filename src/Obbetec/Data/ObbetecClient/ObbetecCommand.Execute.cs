@@ -1,0 +1,163 @@
+using System;
+using System.Data;
+using scdriverNative;
+
+namespace Obbetec.Data.ObbetecClient
+{
+    public partial class ObbetecCommand
+    {
+        /// <summary>
+        /// Runs the command in the driver and returns its reader, which becomes the ActiveReader.
+        /// </summary>
+        private unsafe ObbetecDataReader _Execute(bool async)
+        {
+            // The adapter's insert command gets its text from the builder, row by row.
+            if (builder != null)
+                builder.MakeInsert(this);
+            CheckConnectionAndCommandText();
+            CloseReader();
+
+            _node_exception node;
+            CCommand command;
+            CRecordset* recordset = null;
+            AnsiString text = new AnsiString(commandText);
+            Module1.CreateCommand(&command);
+            try
+            {
+                recordset = Module1.CreateRecordset((CRecordset*)Module1.@new((uint)sizeof(CRecordset)));
+                Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
+                if (commandType == CommandType.StoredProcedure)
+                    Module1.CCommand_PrepareProcedure(*(void**)&command, *(void**)connection.sdkConnection, text.Value);
+                else
+                    Module1.CCommand_PrepareText(*(void**)&command, *(void**)connection.sdkConnection, text.Value);
+                Module1.ThrowIfServerError(&node);
+
+                foreach (ObbetecParameter parameter in parameters)
+                    AddParameter(*(void**)&command, parameter);
+
+                activeReader = new ObbetecDataReader(recordset);
+                recordset = null;
+                Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
+                Module1.CCommand_Open(*(void**)&command, *(void**)activeReader.sdkRecordset);
+                Module1.ThrowIfServerError(&node);
+                activeReader.ReadFields();
+
+                foreach (ObbetecParameter parameter in parameters)
+                {
+                    if (parameter.Direction != ParameterDirection.Input)
+                        parameter.Value = GetParameter(*(void**)&command, parameter);
+                }
+                return activeReader;
+            }
+            finally
+            {
+                if (recordset != null)
+                    Module1.DeleteRecordset(recordset, 1u);
+                text.Dispose();
+                Module1.DestroyCommand(&command);
+            }
+        }
+
+        /// <summary>
+        /// Sends one parameter: an input value encoded for its type, an output parameter or a
+        /// null value without data.
+        /// </summary>
+        private unsafe void AddParameter(void* command, ObbetecParameter parameter)
+        {
+            AnsiString name = new AnsiString(parameter.ParameterName);
+            AnsiString textValue = null;
+            sbyte* allocated = null;
+            object value = parameter.Value;
+            DBPARAMETER_DIRECTION direction = (DBPARAMETER_DIRECTION)parameter._Direction;
+            DATA_TYPE type = (DATA_TYPE)parameter.ObbetecType;
+            _node_exception node;
+            Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
+            try
+            {
+                if (parameter._Direction == ParameterDirection.Output || parameter._Direction == ParameterDirection.ReturnValue
+                    || value == null || value is DBNull)
+                {
+                    Module1.CCommand_AddParameter(command, name.Value, direction, type);
+                }
+                else
+                {
+                    long number;
+                    int size;
+                    void* data = &number;
+                    switch (parameter.ObbetecType)
+                    {
+                        case ObbetecDbType.SmallInt:
+                            TypeConverter.ObjectToNative(value, (short*)data, &size);
+                            break;
+                        case ObbetecDbType.Int:
+                            TypeConverter.ObjectToNative(value, (int*)data, &size);
+                            break;
+                        case ObbetecDbType.Float:
+                            TypeConverter.ObjectToNative(value, (float*)data, &size);
+                            break;
+                        case ObbetecDbType.Double:
+                        case ObbetecDbType.DateTime:
+                            TypeConverter.ObjectToNative(value, (double*)data, &size);
+                            break;
+                        case ObbetecDbType.BigInt:
+                        case ObbetecDbType.UniqueIdentifier:
+                            TypeConverter.ObjectToNative(value, (long*)data, &size);
+                            break;
+                        case ObbetecDbType.Blob:
+                            data = allocated = TypeConverter.ObjectToNative(value, &size);
+                            break;
+                        case ObbetecDbType.Guid:
+                            data = allocated = TypeConverter.ObjectToNative(((Guid)value).ToByteArray(), &size);
+                            break;
+                        case ObbetecDbType.VarChar:
+                        case ObbetecDbType.NVarChar:
+                        case ObbetecDbType.Text:
+                        case ObbetecDbType.NText:
+                        case ObbetecDbType.TimeStamp:
+                        case ObbetecDbType.DateTimeOffset:
+                            textValue = new AnsiString(Convert.ToString(value));
+                            data = textValue.Value;
+                            size = (int)Module1.StringLength(textValue.Value);
+                            break;
+                        default:
+                            throw new UnsupportedDataType();
+                    }
+                    Module1.CCommand_AddParameter(command, name.Value, direction, type, data, size);
+                }
+                Module1.ThrowIfServerError(&node);
+            }
+            finally
+            {
+                if (allocated != null)
+                    Module1.free(allocated);
+                if (textValue != null)
+                    textValue.Dispose();
+                name.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The value the batch left in a parameter or variable, or DBNull when it has none.
+        /// </summary>
+        private unsafe object GetParameter(void* command, ObbetecParameter parameter)
+        {
+            AnsiString name = new AnsiString(parameter.ParameterName);
+            try
+            {
+                DATA_TYPE type;
+                int size = Math.Max(parameter.Size + 1, 8192);
+                byte[] buffer = new byte[size];
+                fixed (byte* data = buffer)
+                {
+                    if (Module1.CCommand_GetParameter(command, name.Value, &type, data, size) == 0)
+                        return DBNull.Value;
+                    return activeReader.DecodeValue((ObbetecDbType)type, (sbyte*)data, (int)Module1.StringLength((sbyte*)data));
+                }
+            }
+            finally
+            {
+                name.Dispose();
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Data;
+
+namespace Obbetec.Data.ObbetecClient
+{
+    public partial class ObbetecConnection
+    {
+        private unsafe ObbetecTransaction CreateTransaction(IsolationLevel isolation)
+        {
+            if (State != ConnectionState.Open)
+                throw new InvalidOperationException("Cannot begin a transaction, connection must be open.");
+            scdriverNative._node_exception node;
+            Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
+            Module1._BeginTransaction(*(void**)sdkConnection, (scdriverNative.TRAN_ISOLATION_LEVEL)isolation);
+            Module1.ThrowIfServerError(&node);
+            return new ObbetecTransaction(this, isolation);
+        }
+    }
+}
