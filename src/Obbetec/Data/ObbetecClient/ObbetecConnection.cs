@@ -176,7 +176,7 @@ namespace Obbetec.Data.ObbetecClient
 
         public override DataTable GetSchema(String collectionName)
         {
-            return GetSchema("", null);
+            return GetSchema(collectionName, null);
         }
 
         public override DataTable GetSchema()
