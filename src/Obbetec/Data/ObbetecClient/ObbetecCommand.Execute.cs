@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Runtime.InteropServices;
 using scdriverNative;
 
 namespace Obbetec.Data.ObbetecClient
@@ -7,7 +8,20 @@ namespace Obbetec.Data.ObbetecClient
     public partial class ObbetecCommand
     {
         /// <summary>
+        /// Starts the command asynchronously. When it ends, WM_ASYNC_EXECUTE_DONE or
+        /// WM_ASYNC_EXECUTE_ERROR (see AsyncErrorMessage) is posted to the window, and the
+        /// connection is Open again; then the returned reader holds the rows.
+        /// </summary>
+        public ObbetecDataReader BeginExecuteReader(int windowHandle)
+        {
+            this.windowHandle = windowHandle;
+            return _Execute(true);
+        }
+
+        /// <summary>
         /// Runs the command in the driver and returns its reader, which becomes the ActiveReader.
+        /// An asynchronous run returns at once, and QueryDone reads the fields when the driver
+        /// reports the end.
         /// </summary>
         private unsafe ObbetecDataReader _Execute(bool async)
         {
@@ -37,9 +51,20 @@ namespace Obbetec.Data.ObbetecClient
 
                 activeReader = new ObbetecDataReader(recordset);
                 recordset = null;
+                if (async)
+                {
+                    void* userData = Module1.@new(4u);
+                    *(int*)userData = (int)(IntPtr)GCHandle.Alloc(this);
+                    CONNECTION_STATE_CALLBACK callback = (CONNECTION_STATE_CALLBACK)((GCHandle)(IntPtr)(*(int*)scdriver_callback)).Target;
+                    Module1._SetConnectionStateCallback(*(void**)connection.sdkConnection, CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE, callback, userData);
+                    asyncErrorMessage = string.Empty;
+                    connection.ChangeState(ConnectionState.Executing);
+                }
                 Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
                 Module1.CCommand_Open(*(void**)&command, *(void**)activeReader.sdkRecordset);
                 Module1.ThrowIfServerError(&node);
+                if (async)
+                    return activeReader;
                 activeReader.ReadFields();
 
                 foreach (ObbetecParameter parameter in parameters)
