@@ -49,6 +49,7 @@ namespace Obbetec.Data.ObbetecClient
                 foreach (ObbetecParameter parameter in parameters)
                     AddParameter(*(void**)&command, parameter);
 
+                void* nativeRecordset = *(void**)recordset;
                 activeReader = new ObbetecDataReader(recordset);
                 recordset = null;
                 if (async)
@@ -61,7 +62,7 @@ namespace Obbetec.Data.ObbetecClient
                     connection.ChangeState(ConnectionState.Executing);
                 }
                 Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-                Module1.CCommand_Open(*(void**)&command, *(void**)activeReader.sdkRecordset);
+                Module1.CCommand_Open(*(void**)&command, nativeRecordset);
                 Module1.ThrowIfServerError(&node);
                 if (async)
                     return activeReader;

@@ -683,7 +683,7 @@ namespace Obbetec.Data.ObbetecClient
 			}
 		}
 
-		internal unsafe scdriverNative.CRecordset* sdkRecordset;
+		private unsafe scdriverNative.CRecordset* sdkRecordset;
 		private bool isClosed;
 		private int fieldCount;
 		private int vfieldCount;
