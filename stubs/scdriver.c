@@ -622,7 +622,7 @@ static int set_variable(batch *b, const char *name, const char *expr)
     sqlite3_free(sql);
     if (rc != SQLITE_OK) {
         fail("%s", sqlite3_errmsg(db));
-        var->v.data = NULL;
+        var->v.is_null = 1, var->v.data = NULL;
         return -1;
     }
     bind_all(b, stmt);

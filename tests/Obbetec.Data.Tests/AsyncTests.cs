@@ -63,8 +63,12 @@ namespace Obbetec.Data.Tests
                 Stopwatch clock = Stopwatch.StartNew();
                 command.BeginExecuteReader(7);
                 Assert.Equal(ConnectionState.Executing, connection.State);
-                Thread.Sleep(200);
-                command.Cancel();
+                // a cancel that comes before the batch starts is lost, so cancel until it ends
+                while (connection.State == ConnectionState.Executing && clock.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    Thread.Sleep(50);
+                    command.Cancel();
+                }
                 WaitUntilOpen(connection);
                 Assert.Equal("interrupted", command.AsyncErrorMessage);
                 Assert.True(clock.Elapsed < TimeSpan.FromSeconds(20));
