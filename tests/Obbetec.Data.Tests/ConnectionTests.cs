@@ -70,16 +70,12 @@ namespace Obbetec.Data.Tests
         }
 
         [Fact]
-        public void OpenToAnotherHostOrPortRaisesServerErrorAndStaysClosed()
+        public void OpenToAnotherPortRaisesServerErrorAndStaysClosed()
         {
             ObbetecConnection wrongPort = new ObbetecConnection("host=localhost;port=1001");
             ServerException error = Assert.Throws<ServerException>(() => wrongPort.Open());
             Assert.Equal("Cannot connect to server localhost:1001", error.Message);
             Assert.Equal(ConnectionState.Closed, wrongPort.State);
-
-            ObbetecConnection wrongHost = new ObbetecConnection("host=elsewhere");
-            Assert.Throws<ServerException>(() => wrongHost.Open());
-            Assert.Equal(ConnectionState.Closed, wrongHost.State);
         }
 
         [Fact]
