@@ -462,7 +462,7 @@ static int collect_rows(batch *b, sqlite3_stmt *stmt)
         memcpy(info + 168, &col_id, 2);
         memcpy(info + 170, &vtype, 2);
         types[i] = type_from_declaration(sqlite3_column_decltype(stmt, i), integer_pk);
-        if (table_id != UINT64_MAX && table_id >= 20)
+        if (table_id != UINT64_MAX && table_id >= 20 && (vtype & 4))
             rs->allow = 1;
     }
     while ((rc = sqlite3_step(stmt)) == SQLITE_ROW) {

@@ -79,6 +79,23 @@ namespace Obbetec.Data.Tests
         }
 
         [Fact]
+        public void UpdateInsertsIntoATableWithABlobColumn()
+        {
+            using (ObbetecConnection connection = ServerFixture.Open())
+            {
+                ServerFixture.Execute(connection, "CREATE TABLE photo(id INTEGER PRIMARY KEY, caption TEXT, image BLOB)");
+                ObbetecDataAdapter adapter = new ObbetecDataAdapter("SELECT * FROM photo", connection);
+                DataTable table = new DataTable();
+                adapter.Fill(table);
+                DataRow added = table.Rows.Add(null, "sunset", new byte[] { 1, 2, 3 });
+                Assert.Equal(1, adapter.Update(table));
+
+                Assert.Equal(1L, added["id"]);
+                Assert.Equal("sunset", new ObbetecCommand("SELECT caption FROM photo WHERE id = 1", connection).ExecuteScalar());
+            }
+        }
+
+        [Fact]
         public void UpdateOfATableWithoutKeyFails()
         {
             using (ObbetecConnection connection = ServerFixture.Open())
@@ -88,6 +105,9 @@ namespace Obbetec.Data.Tests
                 ObbetecDataAdapter adapter = new ObbetecDataAdapter("SELECT * FROM main.keyless", connection);
                 DataTable table = new DataTable();
                 adapter.Fill(table);
+                Assert.False(table.DefaultView.AllowNew);
+                Assert.False(table.DefaultView.AllowEdit);
+                Assert.False(table.DefaultView.AllowDelete);
                 table.Rows[0]["name"] = "changed";
                 Assert.ThrowsAny<Exception>(() => adapter.Update(table));
                 Assert.Equal("kept", new ObbetecCommand("SELECT name FROM keyless", connection).ExecuteScalar());

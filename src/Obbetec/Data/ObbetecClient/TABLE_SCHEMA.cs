@@ -29,8 +29,9 @@ namespace Obbetec.Data.ObbetecClient
 		}
 
 		/// <summary>
-		/// Appends the INSERT to a command filled by PrepareInsertCommand. Parameter ip is taken at
-		/// column step ip of the same Hashtable enumeration.
+		/// Appends the INSERT to a command filled by PrepareInsertCommand. At column step ip of the
+		/// same Hashtable enumeration the parameter named p + table_id + ip is taken, and a step
+		/// without one (a hidden or Blob column) is skipped.
 		/// </summary>
 		public void MakeInsert(ObbetecCommand command)
 		{
@@ -54,7 +55,12 @@ namespace Obbetec.Data.ObbetecClient
 					do
 					{
 						_ret = false;
-						_param = command.Parameters[ip];
+						if (command.Parameters.Contains(String.Format("p{0}{1}", table_id, ip)) == false)
+						{
+							ip++;
+							continue;
+						}
+						_param = command.Parameters[String.Format("p{0}{1}", table_id, ip)];
 						_fi = (ObbetecDbField)di.Value;
 						// _Direction is the working direction for this statement, and the
 						// Direction the caller set is left untouched.
