@@ -55,12 +55,13 @@ namespace Obbetec.Data.ObbetecClient
 					do
 					{
 						_ret = false;
-						if (command.Parameters.Contains(String.Format("p{0}{1}", table_id, ip)) == false)
+						int _index = command.Parameters.IndexOf(String.Format("p{0}{1}", table_id, ip));
+						if (_index == -1)
 						{
 							ip++;
 							continue;
 						}
-						_param = command.Parameters[String.Format("p{0}{1}", table_id, ip)];
+						_param = command.Parameters[_index];
 						_fi = (ObbetecDbField)di.Value;
 						// _Direction is the working direction for this statement, and the
 						// Direction the caller set is left untouched.
