@@ -30,6 +30,14 @@ namespace Obbetec.Data.Tests
                 DataSet set = new DataSet();
                 Assert.Equal(2, new ObbetecDataAdapter("SELECT name FROM main.filled", connection).Fill(set));
                 Assert.Equal(2, set.Tables[0].Rows.Count);
+
+                // a set that already holds a table: the table filled is the one styled
+                ObbetecDataAdapter shouting = new ObbetecDataAdapter("SELECT id, upper(name) AS shout FROM main.filled", connection);
+                shouting.Fill(set, "named");
+                shouting.Fill(set, 0, 1, "paged");
+                Assert.True(set.Tables["named"].Columns["shout"].ReadOnly);
+                Assert.True(set.Tables["paged"].Columns["shout"].ReadOnly);
+                Assert.False(set.Tables[0].Columns["name"].ReadOnly);
             }
         }
 
@@ -75,6 +83,12 @@ namespace Obbetec.Data.Tests
                 Assert.Equal(3L, reader.GetInt64(0));
                 Assert.Equal("cid", reader.GetString(1));
                 Assert.False(reader.Read());
+
+                // a row deleted meanwhile: the update fails and the row keeps its id
+                ServerFixture.Execute(connection, "DELETE FROM people WHERE id = 3");
+                added["age"] = 51;
+                Assert.Throws<DBConcurrencyException>(() => adapter.Update(table));
+                Assert.Equal(3L, added["id"]);
             }
         }
 

@@ -58,7 +58,9 @@ namespace Obbetec.Data.Tests
             // a closed connection opens again
             connection.Open();
             Assert.Equal(ConnectionState.Open, connection.State);
+            // disposing an open connection closes it
             connection.Dispose();
+            Assert.Equal(ConnectionState.Closed, connection.State);
         }
 
         [Fact]

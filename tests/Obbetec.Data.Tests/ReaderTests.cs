@@ -95,6 +95,10 @@ namespace Obbetec.Data.Tests
                 Assert.True(reader.Read());
                 Assert.Throws<IndexOutOfRangeException>(() => reader.GetValue(2));
                 Assert.Throws<IndexOutOfRangeException>(() => reader.GetName(-1));
+                object[] values = new object[4];
+                Assert.Equal(2, reader.GetValues(values));
+                Assert.Equal(2L, values[1]);
+                Assert.Null(values[2]);
             }
         }
 

@@ -226,9 +226,15 @@ namespace Obbetec.Data.ObbetecClient
         {
             ObbetecDataReader reader = _Execute(false);
             object val = null;
-            if (reader.Read())
-                val = reader.GetValue(0);
-            reader.Close();
+            try
+            {
+                if (reader.Read())
+                    val = reader.GetValue(0);
+            }
+            finally
+            {
+                reader.Close();
+            }
             return val;
         }
 
@@ -248,7 +254,7 @@ namespace Obbetec.Data.ObbetecClient
             {
                 if (parameters[i].Direction == ParameterDirection.Output || parameters[i].Direction == ParameterDirection.InputOutput)
                 {
-                    if (parameters[i].Value != typeof(System.DBNull) && parameters[i].Value != null)
+                    if (!(parameters[i].Value is System.DBNull) && parameters[i].Value != null)
                         row[parameters[i].SourceColumn] = parameters[i].Value;
                 }
             }
@@ -307,14 +313,14 @@ namespace Obbetec.Data.ObbetecClient
         unsafe void QueryDone()
         {
             UInt32 msg;
-            ServerException ex = null;
+            Exception ex = null;
             try
             {
                 Module1.QueryDone(connection.sdkConnection);
                 ActiveReader.ReadFields();
                 msg = (UInt32)WM_ASYNC_EXECUTE_DONE;
             }
-            catch (ServerException e)
+            catch (Exception e)
             {
                 ex = e;
                 msg = (UInt32)WM_ASYNC_EXECUTE_ERROR;
@@ -357,9 +363,10 @@ namespace Obbetec.Data.ObbetecClient
 
         private void Fire_QueryDone()
         {
-            // BeginInvoke lets the native callback return without waiting for QueryDone.
+            // BeginInvoke lets the native callback return without waiting for QueryDone; EndInvoke
+            // completes the call when it ends.
             QueryDoneDelegate d = new QueryDoneDelegate(QueryDone);
-            d.BeginInvoke(null, null); 
+            d.BeginInvoke(new AsyncCallback(d.EndInvoke), null);
         }
 
         private unsafe void QueryDoneAsyncCallback(IAsyncResult ar)

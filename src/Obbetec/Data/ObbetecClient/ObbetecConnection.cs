@@ -466,7 +466,8 @@ namespace Obbetec.Data.ObbetecClient
         }
 
         /// <summary>
-        /// Frees the native connection directly without calling the native close.
+        /// Closes the connection, so the native close runs and the state becomes Closed, then frees
+        /// whatever native connection is left.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -475,6 +476,7 @@ namespace Obbetec.Data.ObbetecClient
                 try
                 {
                     //dispose connection
+                    Close();
                     DestroyConnection();
                 }
                 finally

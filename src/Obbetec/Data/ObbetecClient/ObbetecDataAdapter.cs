@@ -102,6 +102,11 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				deleteCommand.Dispose();
 			}
+			IDisposable updateCommand = UpdateCommand;
+			if (updateCommand != null)
+			{
+				updateCommand.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -116,6 +121,10 @@ namespace Obbetec.Data.ObbetecClient
 				{
 					// The base disposal runs even if disposing a command throws.
 					this.DisposeCommands();
+					if (builder != null)
+					{
+						((IDisposable)builder).Dispose();
+					}
 				}
 				finally
 				{
@@ -154,8 +163,8 @@ namespace Obbetec.Data.ObbetecClient
 		public virtual int Fill(DataSet dataSet, int startRecord, int maxRecords, string srcTable)
 		{
 			int result = base.Fill(dataSet, startRecord, maxRecords, srcTable);
-			// Only the first table of the set is styled, using the select command's ActiveReader.
-			SetColumnStyle(dataSet.Tables[0], SelectCommand.ActiveReader);
+			// The table filled from srcTable is styled, using the select command's ActiveReader.
+			SetColumnStyle(FilledTable(dataSet, srcTable), SelectCommand.ActiveReader);
 			return result;
 		}
 
@@ -168,7 +177,7 @@ namespace Obbetec.Data.ObbetecClient
 		public virtual int Fill(DataSet dataSet, string srcTable)
 		{
 			int result = base.Fill(dataSet, srcTable);
-			SetColumnStyle(dataSet.Tables[0], SelectCommand.ActiveReader);
+			SetColumnStyle(FilledTable(dataSet, srcTable), SelectCommand.ActiveReader);
 			return result;
 		}
 
@@ -192,7 +201,7 @@ namespace Obbetec.Data.ObbetecClient
 		public override int Fill(DataSet dataSet)
 		{
 			int result = base.Fill(dataSet);
-			DataTable tbl = dataSet.Tables[0];
+			DataTable tbl = FilledTable(dataSet, DefaultSourceTableName);
 			SetColumnStyle(tbl, SelectCommand.ActiveReader);
 			return result;
 		}
@@ -234,6 +243,14 @@ namespace Obbetec.Data.ObbetecClient
 			}
 		}
 		
+		/// <summary>
+		/// The table of the set that Fill loads from srcTable, through the adapter's table mappings.
+		/// </summary>
+		private DataTable FilledTable(DataSet dataSet, string srcTable)
+		{
+			return dataSet.Tables[DataTableMappingCollection.GetTableMappingBySchemaAction(TableMappings, srcTable, srcTable, MissingMappingAction.Passthrough).DataSetTable];
+		}
+
 		private void SetColumnStyle(DataTable dataTable, ObbetecDataReader reader)
 		{
 			int i = 0;

@@ -251,10 +251,9 @@ namespace Obbetec.Data.ObbetecClient
 		public override int GetValues(object[] values)
 		{
 			int length = 0;
-			// Copies exactly values.Length entries. An empty array returns 0. An array longer than
-			// FieldCount throws IndexOutOfRangeException after the first FieldCount entries have
-			// been filled.
-			if (0 < values.Length)
+			// Copies the smaller of values.Length and FieldCount entries. An empty array returns 0.
+			int count = Math.Min(values.Length, fieldCount);
+			if (0 < count)
 			{
 				do
 				{
@@ -262,7 +261,7 @@ namespace Obbetec.Data.ObbetecClient
 					values[length] = fields[length].Value;
 					length++;
 				}
-				while (length < values.Length);
+				while (length < count);
 			}
 			return length;
 		}
@@ -285,8 +284,8 @@ namespace Obbetec.Data.ObbetecClient
 		/// <returns>The index of the named field.</returns>
 		public override int GetOrdinal(string name)
 		{
-			// The first pass ignores case and returns the first match in field order. -1 means no
-			// field matched.
+			// The first pass matches case exactly, the second ignores it; each returns the first match
+			// in field order. -1 means no field matched.
 			int v = LookupFieldByName(name, true);
 			if (v == -1)
 			{
@@ -645,9 +644,9 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				do 
 				{
-					// The third argument of string.Compare is ignoreCase, so passing true gives a
-					// case-insensitive comparison.
-					if (string.Compare(fields[i].FieldName, name, sensitive) == 0)
+					// The third argument of string.Compare is ignoreCase, so a case-sensitive
+					// lookup passes false.
+					if (string.Compare(fields[i].FieldName, name, !sensitive) == 0)
 					{
 						return i;
 					}

@@ -32,6 +32,7 @@ namespace Obbetec.Data.ObbetecClient
 
 			_size = size;
 			_direction = direction;
+			_or_direction = direction;
 			_isNullable = isNullable;
 			_precision = precision;
 			_scale = scale;
@@ -68,6 +69,7 @@ namespace Obbetec.Data.ObbetecClient
 		public ObbetecParameter(string name, ObbetecDbType obbetecType, int size)
 		{
 			InternalConstruction(name, obbetecType);
+			_size = size;
 		}
 		
 		/// <summary>
@@ -324,6 +326,7 @@ namespace Obbetec.Data.ObbetecClient
 			_size = 0;
 			_srcColumn = string.Empty;
 			_direction = ParameterDirection.Input;
+			_or_direction = ParameterDirection.Input;
 			_isNullable = false;
 			_precision = 0;
 			_scale = 0;

@@ -455,6 +455,7 @@ namespace Obbetec.Data.ObbetecClient
 								if (nprimary_keys != 1)
 								{
 									read_only = true;
+									_reader.Close();
 									return;
 								}
 							}
@@ -472,6 +473,7 @@ namespace Obbetec.Data.ObbetecClient
 										if (_dbfield == null || _dbfield.IsPrimaryKey == false)
 										{
 											read_only = true;
+											_reader.Close();
 											return;
 										}
 										++i;
