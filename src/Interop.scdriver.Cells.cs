@@ -8,9 +8,9 @@ internal struct HWND__ { }
 /// <summary>
 /// Pointer-sized cell holding a GCHandle to a query-done callback delegate.
 /// </summary>
-internal struct af { private IntPtr handle; }
+internal struct CallbackRoot { private IntPtr handle; }
 
 /// <summary>
 /// Pointer-sized cell holding a GCHandle to an ObbetecCommand.
 /// </summary>
-internal struct am { private IntPtr handle; }
+internal struct CommandRoot { private IntPtr handle; }

@@ -436,7 +436,7 @@ internal partial class Module1 {
         moduleConstantA = 32;
     }
 
-    internal static unsafe af* CreateCallbackRoot(af* root, scdriverNative.CONNECTION_STATE_CALLBACK callback) {
+    internal static unsafe CallbackRoot* CreateCallbackRoot(CallbackRoot* root, scdriverNative.CONNECTION_STATE_CALLBACK callback) {
         // The GCHandle keeps the callback delegate reachable while native code holds its pointer;
         // GetCallback reads it back through the same slot.
         IntPtr intPtr = (IntPtr)GCHandle.Alloc(callback);
@@ -559,20 +559,20 @@ internal partial class Module1 {
         *(void**)wrapper = null;
     }
 
-    internal static unsafe scdriverNative.CONNECTION_STATE_CALLBACK GetCallback(af* root) {
+    internal static unsafe scdriverNative.CONNECTION_STATE_CALLBACK GetCallback(CallbackRoot* root) {
         IntPtr intPtr = new IntPtr(*(void**)root);
         GCHandle gCHandle = (GCHandle)intPtr;
         return (scdriverNative.CONNECTION_STATE_CALLBACK)gCHandle.Target;
     }
 
-    internal static unsafe am* CreateCommandRoot(am* root, Obbetec.Data.ObbetecClient.ObbetecCommand command) {
+    internal static unsafe CommandRoot* CreateCommandRoot(CommandRoot* root, Obbetec.Data.ObbetecClient.ObbetecCommand command) {
         IntPtr intPtr = (IntPtr)GCHandle.Alloc(command);
         *(void**)root = intPtr.ToPointer();
         return root;
     }
 
     [DebuggerStepThrough]
-    internal static unsafe void DestroyCommandRoot(am* root)
+    internal static unsafe void DestroyCommandRoot(CommandRoot* root)
     {
         IntPtr intPtr = new IntPtr(*(void**)root);
         GCHandle gCHandle = (GCHandle)intPtr;
@@ -580,7 +580,7 @@ internal partial class Module1 {
         *(void**)root = null;
     }
 
-    internal static unsafe Obbetec.Data.ObbetecClient.ObbetecCommand GetCommand(am* root) {
+    internal static unsafe Obbetec.Data.ObbetecClient.ObbetecCommand GetCommand(CommandRoot* root) {
         IntPtr intPtr = new IntPtr(*(void**)root);
         GCHandle gCHandle = (GCHandle)intPtr;
         return (Obbetec.Data.ObbetecClient.ObbetecCommand)gCHandle.Target;
