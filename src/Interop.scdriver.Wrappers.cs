@@ -7,13 +7,13 @@ internal partial class Module1 {
     }
 
     // FIELD_INFO's copy constructor: the record is copied whole.
-    internal static unsafe void atx(FIELD_INFO* target, FIELD_INFO* source) {
+    internal static unsafe void CopyFieldInfo(FIELD_INFO* target, FIELD_INFO* source) {
         Buffer.MemoryCopy(source, target, 172, 172);
     }
 
     // CFieldStream's destructor: the stream's storage belongs to its recordset, so nothing is
     // freed here.
-    internal static unsafe void bml(scdriverNative.CFieldStream* stream) {
+    internal static unsafe void DestroyFieldStream(scdriverNative.CFieldStream* stream) {
     }
 
     internal static unsafe void IScdriverConnection_Open(scdriverNative.CConnection* connection, sbyte* host, int port, int instance) {
