@@ -19,21 +19,21 @@ internal partial class Module1 {
     internal static unsafe void IScdriverConnection_Open(scdriverNative.CConnection* connection, sbyte* host, int port, int instance) {
         scdriverNative._node_exception node;
         RegisterExceptionHandler(InitializeExceptionNode(&node));
-        _Connect(*(void**)connection, host, port, instance);
+        CConnection_Connect(*(void**)connection, host, port, instance);
         ThrowIfServerError(&node);
     }
 
     internal static unsafe void IScdriverConnection_Close(scdriverNative.CConnection* connection) {
         scdriverNative._node_exception node;
         RegisterExceptionHandler(InitializeExceptionNode(&node));
-        _Close(*(void**)connection);
+        CConnection_Close(*(void**)connection);
         ThrowIfServerError(&node);
     }
 
     internal static unsafe void IScdriverConnection_Cancel(scdriverNative.CConnection* connection) {
         scdriverNative._node_exception node;
         RegisterExceptionHandler(InitializeExceptionNode(&node));
-        _Cancel(*(void**)connection);
+        CConnection_Cancel(*(void**)connection);
         ThrowIfServerError(&node);
     }
 
@@ -41,7 +41,7 @@ internal partial class Module1 {
     internal static unsafe void QueryDone(scdriverNative.CConnection* connection) {
         scdriverNative._node_exception node;
         RegisterExceptionHandler(InitializeExceptionNode(&node));
-        _GetCompletionStatus(*(void**)connection);
+        CConnection_GetCompletionStatus(*(void**)connection);
         ThrowIfServerError(&node);
     }
 }

@@ -94,19 +94,19 @@ internal partial class Module1 {
 
 
     [DllImport("scdriver.dll", EntryPoint = "?Cancel@CConnection@scdriver@@QAEXXZ", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _Cancel(void* p0);
+    public static extern unsafe void CConnection_Cancel(void* p0);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?GetCompletionStatus@CConnection@scdriver@@QAEXXZ", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _GetCompletionStatus(void* p0);
+    public static extern unsafe void CConnection_GetCompletionStatus(void* p0);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?SetConnectionStateCallback@CConnection@scdriver@@QAEXW4CONNECTION_EVENT@2@P6GXPAV12@PAX@Z2@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _SetConnectionStateCallback(void* p0, scdriverNative.CONNECTION_EVENT p1, scdriverNative.CONNECTION_STATE_CALLBACK p2, void* p3);
+    public static extern unsafe void CConnection_SetConnectionStateCallback(void* p0, scdriverNative.CONNECTION_EVENT p1, scdriverNative.CONNECTION_STATE_CALLBACK p2, void* p3);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?ResetConnectionStateCallback@CConnection@scdriver@@QAEXW4CONNECTION_EVENT@2@@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _ResetConnectionStateCallback(void* p0, scdriverNative.CONNECTION_EVENT p1);
+    public static extern unsafe void CConnection_ResetConnectionStateCallback(void* p0, scdriverNative.CONNECTION_EVENT p1);
 
 
     [DllImport("scdriver.dll", EntryPoint = "??0CBulkImportFile@scdriver@@QAE@XZ", CallingConvention = CallingConvention.ThisCall)]
@@ -142,39 +142,39 @@ internal partial class Module1 {
 
 
     [DllImport("scdriver.dll", EntryPoint = "??0CConnection@scdriver@@QAE@XZ", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void ctor(void* p0);
+    public static extern unsafe void CConnection_ctor(void* p0);
 
 
     [DllImport("scdriver.dll", EntryPoint = "??1CConnection@scdriver@@UAE@XZ", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void dtor(void* p0);
+    public static extern unsafe void CConnection_dtor(void* p0);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?Connect@CConnection@scdriver@@QAEXPBDHJ@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _Connect(void* p0, sbyte* p1, int p2, int p3);
+    public static extern unsafe void CConnection_Connect(void* p0, sbyte* p1, int p2, int p3);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?Close@CConnection@scdriver@@QAEXXZ", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _Close(void* p0);
+    public static extern unsafe void CConnection_Close(void* p0);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?BeginTransaction@CConnection@scdriver@@QAEXW4TRAN_ISOLATION_LEVEL@2@@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _BeginTransaction(void* p0, scdriverNative.TRAN_ISOLATION_LEVEL p1);
+    public static extern unsafe void CConnection_BeginTransaction(void* p0, scdriverNative.TRAN_ISOLATION_LEVEL p1);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?Execute@CConnection@scdriver@@QAEXPBDPAEH@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _Execute(void* p0, sbyte* p1, byte* p2, int p3);
+    public static extern unsafe void CConnection_Execute(void* p0, sbyte* p1, byte* p2, int p3);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?ShowDQL@CConnection@scdriver@@QAEXPBDPADH@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _ShowDQL(void* p0, sbyte* p1, sbyte* p2, int p3);
+    public static extern unsafe void CConnection_ShowDQL(void* p0, sbyte* p1, sbyte* p2, int p3);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?SetLanguage@CConnection@scdriver@@QAEXW4CONNECTION_LANG@2@@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _SetLanguage(void* p0, scdriverNative.CONNECTION_LANG p1);
+    public static extern unsafe void CConnection_SetLanguage(void* p0, scdriverNative.CONNECTION_LANG p1);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?get_class_size@CConnection@scdriver@@SAHXZ", CallingConvention = CallingConvention.StdCall)]
-    public static extern int _GetSize();
+    public static extern int CConnection_GetSize();
 
 
     [DllImport("scdriver.dll", EntryPoint = "??1CRecordset@scdriver@@UAE@XZ", CallingConvention = CallingConvention.ThisCall)]
@@ -242,11 +242,11 @@ internal partial class Module1 {
 
 
     [DllImport("scdriver.dll", EntryPoint = "?AbortTransaction@CConnection@scdriver@@QAEXXZ", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _AbortTransaction(void* p0);
+    public static extern unsafe void CConnection_AbortTransaction(void* p0);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?CommitTransaction@CConnection@scdriver@@QAEXXZ", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void _CommitTransaction(void* p0);
+    public static extern unsafe void CConnection_CommitTransaction(void* p0);
 
 
     [DllImport("MSVCR80.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -588,14 +588,14 @@ internal partial class Module1 {
 
     internal static unsafe scdriverNative.CConnection* CreateConnection(scdriverNative.CConnection* connection) {
         new scdriverNative.Dependency();
-        void* native = OperatorNew((uint)_GetSize());
+        void* native = OperatorNew((uint)CConnection_GetSize());
         *(void**)connection = native;
-        ctor(native);
+        CConnection_ctor(native);
         return connection;
     }
 
     internal static unsafe void DestroyConnection(scdriverNative.CConnection* connection) {
-        dtor(*(void**)connection);
+        CConnection_dtor(*(void**)connection);
         OperatorDelete(*(void**)connection);
     }
 
@@ -626,7 +626,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void* DeleteConnection(scdriverNative.CConnection* connection, uint flags) {
-        dtor(*(void**)connection);
+        CConnection_dtor(*(void**)connection);
         OperatorDelete(*(void**)connection);
         // This follows the same flag rule: bit 0 also frees the wrapper storage, after the native
         // connection it points to has been freed.

@@ -57,7 +57,7 @@ namespace Obbetec.Data.ObbetecClient
                     void* userData = Module1.@new(4u);
                     *(int*)userData = (int)(IntPtr)GCHandle.Alloc(this);
                     CONNECTION_STATE_CALLBACK callback = (CONNECTION_STATE_CALLBACK)((GCHandle)(IntPtr)(*(int*)scdriver_callback)).Target;
-                    Module1._SetConnectionStateCallback(*(void**)connection.sdkConnection, CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE, callback, userData);
+                    Module1.CConnection_SetConnectionStateCallback(*(void**)connection.sdkConnection, CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE, callback, userData);
                     asyncErrorMessage = string.Empty;
                     connection.ChangeState(ConnectionState.Executing);
                 }

@@ -350,7 +350,7 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         private static unsafe void ScdriverQueryDoneCallback(void* conn, void* _userData)
         {
-            Module1._ResetConnectionStateCallback(conn, scdriverNative.CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE);
+            Module1.CConnection_ResetConnectionStateCallback(conn, scdriverNative.CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE);
             GCHandle h = (GCHandle)(IntPtr)(*(int*)_userData);
             ((ObbetecCommand)h.Target).Fire_QueryDone();
             

@@ -11,7 +11,7 @@ namespace Obbetec.Data.ObbetecClient
                 throw new InvalidOperationException("Cannot begin a transaction, connection must be open.");
             scdriverNative._node_exception node;
             Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-            Module1._BeginTransaction(*(void**)sdkConnection, (scdriverNative.TRAN_ISOLATION_LEVEL)isolation);
+            Module1.CConnection_BeginTransaction(*(void**)sdkConnection, (scdriverNative.TRAN_ISOLATION_LEVEL)isolation);
             Module1.ThrowIfServerError(&node);
             return new ObbetecTransaction(this, isolation);
         }

@@ -69,7 +69,7 @@ namespace Obbetec.Data.ObbetecClient
             scdriverNative.CConnection* connection = sdkConnection;
             if (connection != null)
             {
-                Module1.dtor(*(void**)connection);
+                Module1.CConnection_dtor(*(void**)connection);
                 Module1.free(*(void**)connection);
                 Module1.free((void*)connection);
             }
@@ -199,7 +199,7 @@ namespace Obbetec.Data.ObbetecClient
                 if (sdkConnection == null)
                 {
                     // The outer cell holds one pointer-sized address of the native object sized by
-                    // _GetSize.
+                    // CConnection_GetSize.
                     CConnection* connection = (CConnection*)Module1.malloc((uint)sizeof(void*));
                     bool valid = false;
                     try
@@ -207,9 +207,9 @@ namespace Obbetec.Data.ObbetecClient
                         if (connection != null)
                         {
                             new scdriverNative.Dependency();
-                            void* pScdriver = Module1.malloc((uint)Module1._GetSize());
+                            void* pScdriver = Module1.malloc((uint)Module1.CConnection_GetSize());
                             *(void**)connection = pScdriver;
-                            Module1.ctor(pScdriver);
+                            Module1.CConnection_ctor(pScdriver);
                         }
                         valid = true;
                     }
@@ -265,7 +265,7 @@ namespace Obbetec.Data.ObbetecClient
             scdriverNative.CConnection* connection = sdkConnection;
             if (connection != null)
             {
-                Module1.dtor(*(void**)connection);
+                Module1.CConnection_dtor(*(void**)connection);
                 Module1.free(*(void**)connection);
                 Module1.free((void*)connection);
             }

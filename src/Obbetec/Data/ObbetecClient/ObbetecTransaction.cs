@@ -36,7 +36,7 @@ namespace Obbetec.Data.ObbetecClient
         {
             scdriverNative._node_exception node;
             Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-            Module1._CommitTransaction(*(void**)connection.sdkConnection);
+            Module1.CConnection_CommitTransaction(*(void**)connection.sdkConnection);
             Module1.ThrowIfServerError(&node);
         }
 
@@ -44,7 +44,7 @@ namespace Obbetec.Data.ObbetecClient
         {
             scdriverNative._node_exception node;
             Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-            Module1._AbortTransaction(*(void**)connection.sdkConnection);
+            Module1.CConnection_AbortTransaction(*(void**)connection.sdkConnection);
             Module1.ThrowIfServerError(&node);
         }
     }
