@@ -62,7 +62,7 @@ internal partial class Module1 {
 
 
     [DllImport("scdriver.dll", EntryPoint = "?AddParameter@CCommand@scdriver@@QAEXPBDW4DBPARAMETER_DIRECTION@2@W4DATA_TYPE@2@PAXH@Z", CallingConvention = CallingConvention.ThisCall)]
-    public static extern unsafe void CCommand_AddParameter(void* __unnamed000, sbyte* __unnamed001, scdriverNative.DBPARAMETER_DIRECTION __unnamed002, scdriverNative.DATA_TYPE __unnamed003, void* __unnamed004, int size);
+    public static extern unsafe void CCommand_AddParameter(void* p0, sbyte* p1, scdriverNative.DBPARAMETER_DIRECTION p2, scdriverNative.DATA_TYPE p3, void* p4, int size);
 
 
     [DllImport("scdriver.dll", EntryPoint = "?AddParameter@CCommand@scdriver@@QAEXPBDW4DBPARAMETER_DIRECTION@2@W4DATA_TYPE@2@@Z", CallingConvention = CallingConvention.ThisCall)]
