@@ -16,8 +16,8 @@ using scdriverNative;
 unsafe internal struct FIELD_INFO
 {
     [SpecialName]
-    public static unsafe void CopyConstruct(FIELD_INFO* target, FIELD_INFO* source) => Module1.CopyFieldInfo(target, source);
+    public static unsafe void CopyConstruct(FIELD_INFO* target, FIELD_INFO* source) => ScdriverInterop.CopyFieldInfo(target, source);
     
     [SpecialName]
-    public static unsafe void Destroy(FIELD_INFO* target) => Module1.DestroyFieldStream((CFieldStream*)((nint)target + 136));
+    public static unsafe void Destroy(FIELD_INFO* target) => ScdriverInterop.DestroyFieldStream((CFieldStream*)((nint)target + 136));
 }

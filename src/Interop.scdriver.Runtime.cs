@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
 
-internal partial class Module1 {
+internal partial class ScdriverInterop {
     [FixedAddressValueType]
     internal static an anData1;
     [FixedAddressValueType]

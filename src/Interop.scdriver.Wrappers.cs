@@ -1,6 +1,6 @@
 using System;
 
-internal partial class Module1 {
+internal partial class ScdriverInterop {
     // C++ operator new.
     internal static unsafe void* @new(uint size) {
         return malloc(size);

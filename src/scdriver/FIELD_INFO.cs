@@ -13,7 +13,7 @@ namespace scdriver {
         /// Copies the record at e into c through native code.
         /// </summary>
         public static void CopyConstruct(FIELD_INFO* c, FIELD_INFO* e) {
-            Module1.CopyFieldInfo((global::FIELD_INFO*)c, (global::FIELD_INFO*)e);
+            ScdriverInterop.CopyFieldInfo((global::FIELD_INFO*)c, (global::FIELD_INFO*)e);
         }
     }
 }

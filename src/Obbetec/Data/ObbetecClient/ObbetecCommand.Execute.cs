@@ -35,16 +35,16 @@ namespace Obbetec.Data.ObbetecClient
             CCommand command;
             CRecordset* recordset = null;
             AnsiString text = new AnsiString(commandText);
-            Module1.CreateCommand(&command);
+            ScdriverInterop.CreateCommand(&command);
             try
             {
-                recordset = Module1.CreateRecordset((CRecordset*)Module1.@new((uint)sizeof(CRecordset)));
-                Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
+                recordset = ScdriverInterop.CreateRecordset((CRecordset*)ScdriverInterop.@new((uint)sizeof(CRecordset)));
+                ScdriverInterop.RegisterExceptionHandler(ScdriverInterop.InitializeExceptionNode(&node));
                 if (commandType == CommandType.StoredProcedure)
-                    Module1.CCommand_PrepareProcedure(*(void**)&command, *(void**)connection.sdkConnection, text.Value);
+                    ScdriverInterop.CCommand_PrepareProcedure(*(void**)&command, *(void**)connection.sdkConnection, text.Value);
                 else
-                    Module1.CCommand_PrepareText(*(void**)&command, *(void**)connection.sdkConnection, text.Value);
-                Module1.ThrowIfServerError(&node);
+                    ScdriverInterop.CCommand_PrepareText(*(void**)&command, *(void**)connection.sdkConnection, text.Value);
+                ScdriverInterop.ThrowIfServerError(&node);
 
                 foreach (ObbetecParameter parameter in parameters)
                     AddParameter(*(void**)&command, parameter);
@@ -54,16 +54,16 @@ namespace Obbetec.Data.ObbetecClient
                 recordset = null;
                 if (async)
                 {
-                    void* userData = Module1.@new(4u);
+                    void* userData = ScdriverInterop.@new(4u);
                     *(int*)userData = (int)(IntPtr)GCHandle.Alloc(this);
                     CONNECTION_STATE_CALLBACK callback = (CONNECTION_STATE_CALLBACK)((GCHandle)(IntPtr)(*(int*)scdriver_callback)).Target;
-                    Module1.CConnection_SetConnectionStateCallback(*(void**)connection.sdkConnection, CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE, callback, userData);
+                    ScdriverInterop.CConnection_SetConnectionStateCallback(*(void**)connection.sdkConnection, CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE, callback, userData);
                     asyncErrorMessage = string.Empty;
                     connection.ChangeState(ConnectionState.Executing);
                 }
-                Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-                Module1.CCommand_Open(*(void**)&command, nativeRecordset);
-                Module1.ThrowIfServerError(&node);
+                ScdriverInterop.RegisterExceptionHandler(ScdriverInterop.InitializeExceptionNode(&node));
+                ScdriverInterop.CCommand_Open(*(void**)&command, nativeRecordset);
+                ScdriverInterop.ThrowIfServerError(&node);
                 if (async)
                     return activeReader;
                 activeReader.ReadFields();
@@ -78,9 +78,9 @@ namespace Obbetec.Data.ObbetecClient
             finally
             {
                 if (recordset != null)
-                    Module1.DeleteRecordset(recordset, 1u);
+                    ScdriverInterop.DeleteRecordset(recordset, 1u);
                 text.Dispose();
-                Module1.DestroyCommand(&command);
+                ScdriverInterop.DestroyCommand(&command);
             }
         }
 
@@ -97,13 +97,13 @@ namespace Obbetec.Data.ObbetecClient
             DBPARAMETER_DIRECTION direction = (DBPARAMETER_DIRECTION)parameter._Direction;
             DATA_TYPE type = (DATA_TYPE)parameter.ObbetecType;
             _node_exception node;
-            Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
+            ScdriverInterop.RegisterExceptionHandler(ScdriverInterop.InitializeExceptionNode(&node));
             try
             {
                 if (parameter._Direction == ParameterDirection.Output || parameter._Direction == ParameterDirection.ReturnValue
                     || value == null || value is DBNull)
                 {
-                    Module1.CCommand_AddParameter(command, name.Value, direction, type);
+                    ScdriverInterop.CCommand_AddParameter(command, name.Value, direction, type);
                 }
                 else
                 {
@@ -143,19 +143,19 @@ namespace Obbetec.Data.ObbetecClient
                         case ObbetecDbType.DateTimeOffset:
                             textValue = new AnsiString(Convert.ToString(value));
                             data = textValue.Value;
-                            size = (int)Module1.StringLength(textValue.Value);
+                            size = (int)ScdriverInterop.StringLength(textValue.Value);
                             break;
                         default:
                             throw new UnsupportedDataType();
                     }
-                    Module1.CCommand_AddParameter(command, name.Value, direction, type, data, size);
+                    ScdriverInterop.CCommand_AddParameter(command, name.Value, direction, type, data, size);
                 }
-                Module1.ThrowIfServerError(&node);
+                ScdriverInterop.ThrowIfServerError(&node);
             }
             finally
             {
                 if (allocated != null)
-                    Module1.free(allocated);
+                    ScdriverInterop.free(allocated);
                 if (textValue != null)
                     textValue.Dispose();
                 name.Dispose();
@@ -175,9 +175,9 @@ namespace Obbetec.Data.ObbetecClient
                 byte[] buffer = new byte[size];
                 fixed (byte* data = buffer)
                 {
-                    if (Module1.CCommand_GetParameter(command, name.Value, &type, data, size) == 0)
+                    if (ScdriverInterop.CCommand_GetParameter(command, name.Value, &type, data, size) == 0)
                         return DBNull.Value;
-                    return activeReader.DecodeValue((ObbetecDbType)type, (sbyte*)data, (int)Module1.StringLength((sbyte*)data));
+                    return activeReader.DecodeValue((ObbetecDbType)type, (sbyte*)data, (int)ScdriverInterop.StringLength((sbyte*)data));
                 }
             }
             finally

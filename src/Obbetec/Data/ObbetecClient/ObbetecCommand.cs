@@ -38,7 +38,7 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         static unsafe ObbetecCommand()
         {
-            scdriver_callback = (void*)Module1.@new(4u);
+            scdriver_callback = (void*)ScdriverInterop.@new(4u);
             bool valid = false;
             try
             {
@@ -54,7 +54,7 @@ namespace Obbetec.Data.ObbetecClient
             finally
             {
                 // The cell is freed only when an exception escaped before valid was set.
-                if (!valid) Module1.delete(scdriver_callback);
+                if (!valid) ScdriverInterop.delete(scdriver_callback);
             }
         }
 
@@ -198,7 +198,7 @@ namespace Obbetec.Data.ObbetecClient
             {
                 try
                 {
-                    Module1.IScdriverConnection_Cancel(connection.sdkConnection);
+                    ScdriverInterop.IScdriverConnection_Cancel(connection.sdkConnection);
                 }
                 catch (ServerException) { }
             }
@@ -316,7 +316,7 @@ namespace Obbetec.Data.ObbetecClient
             Exception ex = null;
             try
             {
-                Module1.QueryDone(connection.sdkConnection);
+                ScdriverInterop.QueryDone(connection.sdkConnection);
                 ActiveReader.ReadFields();
                 msg = (UInt32)WM_ASYNC_EXECUTE_DONE;
             }
@@ -329,7 +329,7 @@ namespace Obbetec.Data.ObbetecClient
                 asyncErrorMessage = ex.Message;
             }
             connection.ChangeState(ConnectionState.Open);
-            Module1.PostMessageA((HWND__*)windowHandle, msg, 0, 0);
+            ScdriverInterop.PostMessageA((HWND__*)windowHandle, msg, 0, 0);
         }
 
         /// <summary>
@@ -350,7 +350,7 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         private static unsafe void ScdriverQueryDoneCallback(void* conn, void* _userData)
         {
-            Module1.CConnection_ResetConnectionStateCallback(conn, scdriverNative.CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE);
+            ScdriverInterop.CConnection_ResetConnectionStateCallback(conn, scdriverNative.CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE);
             GCHandle h = (GCHandle)(IntPtr)(*(int*)_userData);
             ((ObbetecCommand)h.Target).Fire_QueryDone();
             
@@ -358,7 +358,7 @@ namespace Obbetec.Data.ObbetecClient
             GCHandle handle = (GCHandle)(IntPtr)(*(int*)_userData);       
             handle.Free();
             *(int*)_userData = 0;
-            Module1.delete(_userData);
+            ScdriverInterop.delete(_userData);
         }
 
         private void Fire_QueryDone()
@@ -379,7 +379,7 @@ namespace Obbetec.Data.ObbetecClient
             else
                 msg = (UInt32)WM_ASYNC_EXECUTE_ERROR;
             connection.ChangeState(ConnectionState.Open);
-            Module1.PostMessageA((HWND__*)windowHandle, msg, 0, 0);
+            ScdriverInterop.PostMessageA((HWND__*)windowHandle, msg, 0, 0);
             if (!asyncResult.EndInvokeCalled)
                 d.EndInvoke(ar);
         }

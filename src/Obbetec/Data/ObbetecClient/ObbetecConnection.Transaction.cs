@@ -10,9 +10,9 @@ namespace Obbetec.Data.ObbetecClient
             if (State != ConnectionState.Open)
                 throw new InvalidOperationException("Cannot begin a transaction, connection must be open.");
             scdriverNative._node_exception node;
-            Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-            Module1.CConnection_BeginTransaction(*(void**)sdkConnection, (scdriverNative.TRAN_ISOLATION_LEVEL)isolation);
-            Module1.ThrowIfServerError(&node);
+            ScdriverInterop.RegisterExceptionHandler(ScdriverInterop.InitializeExceptionNode(&node));
+            ScdriverInterop.CConnection_BeginTransaction(*(void**)sdkConnection, (scdriverNative.TRAN_ISOLATION_LEVEL)isolation);
+            ScdriverInterop.ThrowIfServerError(&node);
             return new ObbetecTransaction(this, isolation);
         }
     }

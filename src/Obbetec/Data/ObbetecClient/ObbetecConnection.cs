@@ -69,9 +69,9 @@ namespace Obbetec.Data.ObbetecClient
             scdriverNative.CConnection* connection = sdkConnection;
             if (connection != null)
             {
-                Module1.CConnection_dtor(*(void**)connection);
-                Module1.free(*(void**)connection);
-                Module1.free((void*)connection);
+                ScdriverInterop.CConnection_dtor(*(void**)connection);
+                ScdriverInterop.free(*(void**)connection);
+                ScdriverInterop.free((void*)connection);
             }
             sdkConnection = null;
         }
@@ -200,23 +200,23 @@ namespace Obbetec.Data.ObbetecClient
                 {
                     // The outer cell holds one pointer-sized address of the native object sized by
                     // CConnection_GetSize.
-                    CConnection* connection = (CConnection*)Module1.malloc((uint)sizeof(void*));
+                    CConnection* connection = (CConnection*)ScdriverInterop.malloc((uint)sizeof(void*));
                     bool valid = false;
                     try
                     {
                         if (connection != null)
                         {
                             new scdriverNative.Dependency();
-                            void* pScdriver = Module1.malloc((uint)Module1.CConnection_GetSize());
+                            void* pScdriver = ScdriverInterop.malloc((uint)ScdriverInterop.CConnection_GetSize());
                             *(void**)connection = pScdriver;
-                            Module1.CConnection_ctor(pScdriver);
+                            ScdriverInterop.CConnection_ctor(pScdriver);
                         }
                         valid = true;
                     }
                     finally
                     {
                         if (!valid)
-                            Module1.free((void*)connection);
+                            ScdriverInterop.free((void*)connection);
                     }
                     sdkConnection = connection;
                 }
@@ -226,7 +226,7 @@ namespace Obbetec.Data.ObbetecClient
                 {
                     try
                     {
-                        Module1.IScdriverConnection_Open(sdkConnection, asHost.Value, Port, Instance);
+                        ScdriverInterop.IScdriverConnection_Open(sdkConnection, asHost.Value, Port, Instance);
                         state = ConnectionState.Open;
                         opened = true;
                     }
@@ -256,7 +256,7 @@ namespace Obbetec.Data.ObbetecClient
             try
             {
                 if (sdkConnection != null)
-                    Module1.IScdriverConnection_Close(sdkConnection);
+                    ScdriverInterop.IScdriverConnection_Close(sdkConnection);
             }
             catch (ServerException) { }
 
@@ -265,9 +265,9 @@ namespace Obbetec.Data.ObbetecClient
             scdriverNative.CConnection* connection = sdkConnection;
             if (connection != null)
             {
-                Module1.CConnection_dtor(*(void**)connection);
-                Module1.free(*(void**)connection);
-                Module1.free((void*)connection);
+                ScdriverInterop.CConnection_dtor(*(void**)connection);
+                ScdriverInterop.free(*(void**)connection);
+                ScdriverInterop.free((void*)connection);
             }
             sdkConnection = null;
         }

@@ -19,28 +19,28 @@ namespace Obbetec.Data.ObbetecClient
 			// The recordset starts on its first row, so only later calls move.
 			if (recordsRead != 0)
 			{
-				Module1.CRecordset_Next(*(void**)sdkRecordset);
+				ScdriverInterop.CRecordset_Next(*(void**)sdkRecordset);
 			}
-			if (Module1.IsRecordsetEOF(sdkRecordset))
+			if (ScdriverInterop.IsRecordsetEOF(sdkRecordset))
 			{
 				return false;
 			}
 			for (int i = 0; i < fieldCount; i++)
 			{
-				scdriverNative.CFieldStream* stream = (scdriverNative.CFieldStream*)((byte*)Module1.CRecordset_GetFieldInfo(*(void**)sdkRecordset, i) + 136);
+				scdriverNative.CFieldStream* stream = (scdriverNative.CFieldStream*)((byte*)ScdriverInterop.CRecordset_GetFieldInfo(*(void**)sdkRecordset, i) + 136);
 				ObbetecDbField field = fields[i];
-				field.IsNull = Module1.IsFieldNull(stream);
+				field.IsNull = ScdriverInterop.IsFieldNull(stream);
 				if (field.IsNull)
 				{
 					field.Value = DBNull.Value;
 					field.FieldSize = 0;
 					continue;
 				}
-				int size = Module1.GetFieldSize(stream);
+				int size = ScdriverInterop.GetFieldSize(stream);
 				byte[] buffer = new byte[size + 1];
 				fixed (byte* data = buffer)
 				{
-					Module1.CFieldStream_ReadField(stream, data, &size);
+					ScdriverInterop.CFieldStream_ReadField(stream, data, &size);
 					field.Value = DecodeValue(field.FieldObbetecType, (sbyte*)data, size);
 				}
 				field.FieldSize = size;
@@ -57,19 +57,19 @@ namespace Obbetec.Data.ObbetecClient
 			int rows;
 			long affected;
 			sbyte add, edit, delete;
-			Module1.GetRecordsetSchemaInfo(sdkRecordset, &rows, &affected, &add, &edit, &delete);
+			ScdriverInterop.GetRecordsetSchemaInfo(sdkRecordset, &rows, &affected, &add, &edit, &delete);
 			recordsetCount = rows;
 			recordsAffected = affected;
 			allowAdd = add != 0;
 			allowEdit = edit != 0;
 			allowDelete = delete != 0;
 
-			fieldCount = Module1.CRecordset_GetFieldCount(*(void**)sdkRecordset);
+			fieldCount = ScdriverInterop.CRecordset_GetFieldCount(*(void**)sdkRecordset);
 			fields = new ObbetecDbField[fieldCount];
 			vfieldCount = 0;
 			for (int i = 0; i < fieldCount; i++)
 			{
-				byte* info = (byte*)Module1.CRecordset_GetFieldInfo(*(void**)sdkRecordset, i);
+				byte* info = (byte*)ScdriverInterop.CRecordset_GetFieldInfo(*(void**)sdkRecordset, i);
 				fields[i] = new ObbetecDbField(Marshal.PtrToStringAnsi((IntPtr)info), (ObbetecDbType)(*(int*)(info + 164)),
 					*(short*)(info + 168), *(short*)(info + 170), *(ulong*)(info + 128));
 				if (fields[i].Visible)

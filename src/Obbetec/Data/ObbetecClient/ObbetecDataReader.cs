@@ -32,9 +32,9 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				// Release order: run the destructor, free the inner block, then free the recordset
 				// itself. Clearing the pointer makes a second call do nothing.
-				Module1.CRecordset_dtor(*(void**)_sdkRecordset);
-				Module1.delete(*(void**)_sdkRecordset);
-				Module1.delete((void*)_sdkRecordset);
+				ScdriverInterop.CRecordset_dtor(*(void**)_sdkRecordset);
+				ScdriverInterop.delete(*(void**)_sdkRecordset);
+				ScdriverInterop.delete((void*)_sdkRecordset);
 				sdkRecordset = null;
 			}
 		}
@@ -562,9 +562,9 @@ namespace Obbetec.Data.ObbetecClient
 				_sdkRecordset = sdkRecordset;
 				if (_sdkRecordset != null)
 				{
-					Module1.CRecordset_dtor(*(void**)_sdkRecordset);
-					Module1.delete(*(void**)_sdkRecordset);
-					Module1.delete((void*)_sdkRecordset);
+					ScdriverInterop.CRecordset_dtor(*(void**)_sdkRecordset);
+					ScdriverInterop.delete(*(void**)_sdkRecordset);
+					ScdriverInterop.delete((void*)_sdkRecordset);
 					sdkRecordset = null;
 				}
 			}

@@ -25,10 +25,10 @@ namespace Obbetec.Data.ObbetecClient
 				{
 							
 					Dependency marker = new Dependency();	
-					sdkEmbedded = ( CEmbeddedDB* ) Marshal.AllocHGlobal ( Module1.CEmbeddedDB_GetSize() );
+					sdkEmbedded = ( CEmbeddedDB* ) Marshal.AllocHGlobal ( ScdriverInterop.CEmbeddedDB_GetSize() );
 					*(void**) ptr = sdkEmbedded;
 
-					Module1.CEmbeddedDB_ctor( ( void* ) sdkEmbedded );	
+					ScdriverInterop.CEmbeddedDB_ctor( ( void* ) sdkEmbedded );	
 					// From here on, a release reads the object address out of the cell, frees that
 					// block, then frees the cell.
 					sdkEmbedded = ptr;

@@ -35,17 +35,17 @@ namespace Obbetec.Data.ObbetecClient
         public override unsafe void Commit()
         {
             scdriverNative._node_exception node;
-            Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-            Module1.CConnection_CommitTransaction(*(void**)connection.sdkConnection);
-            Module1.ThrowIfServerError(&node);
+            ScdriverInterop.RegisterExceptionHandler(ScdriverInterop.InitializeExceptionNode(&node));
+            ScdriverInterop.CConnection_CommitTransaction(*(void**)connection.sdkConnection);
+            ScdriverInterop.ThrowIfServerError(&node);
         }
 
         public override unsafe void Rollback()
         {
             scdriverNative._node_exception node;
-            Module1.RegisterExceptionHandler(Module1.InitializeExceptionNode(&node));
-            Module1.CConnection_AbortTransaction(*(void**)connection.sdkConnection);
-            Module1.ThrowIfServerError(&node);
+            ScdriverInterop.RegisterExceptionHandler(ScdriverInterop.InitializeExceptionNode(&node));
+            ScdriverInterop.CConnection_AbortTransaction(*(void**)connection.sdkConnection);
+            ScdriverInterop.ThrowIfServerError(&node);
         }
     }
 }

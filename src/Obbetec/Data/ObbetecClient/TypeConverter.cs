@@ -63,7 +63,7 @@ namespace Obbetec.Data.ObbetecClient
             Byte[] arrayValue = (Byte[])value;
             int arrayLength = arrayValue.Length;
             *size = arrayLength;
-            sbyte *returnValue = (sbyte*)Module1.malloc((uint)arrayLength);
+            sbyte *returnValue = (sbyte*)ScdriverInterop.malloc((uint)arrayLength);
             // Each byte is reinterpreted as sbyte with the bit pattern kept, e.g. 200 is stored as
             // -56.
             for (int i = 0; i < *size; i++)
