@@ -9,12 +9,9 @@ namespace Obbetec.Data.ObbetecClient
 {
     public partial class ObbetecCommand : DbCommand
     {
-        //see scdirver.h
-        public static int WM_ASYNC_EXECUTE_DONE = 2052 - 928;
-        /// <summary>
-        /// Both ids subtract the same 928, so DONE and ERROR stay adjacent: 1124 and 1125.
-        /// </summary>
-        public static int WM_ASYNC_EXECUTE_ERROR = 2053 - 928;
+        //see scdriver.h
+        public static int WM_ASYNC_EXECUTE_DONE = 1124;
+        public static int WM_ASYNC_EXECUTE_ERROR = 1125;
         
 
         // notification callback
