@@ -35,7 +35,7 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         static unsafe ObbetecCommand()
         {
-            scdriver_callback = (void*)ScdriverInterop.@new(4u);
+            scdriver_callback = ScdriverInterop.@new(4u);
             bool valid = false;
             try
             {
@@ -310,7 +310,6 @@ namespace Obbetec.Data.ObbetecClient
         unsafe void QueryDone()
         {
             UInt32 msg;
-            Exception ex = null;
             try
             {
                 ScdriverInterop.QueryDone(connection.sdkConnection);
@@ -319,11 +318,10 @@ namespace Obbetec.Data.ObbetecClient
             }
             catch (Exception e)
             {
-                ex = e;
                 msg = (UInt32)WM_ASYNC_EXECUTE_ERROR;
                 // Kept for AsyncErrorMessage, because the posted message carries no payload; both
                 // parameters are 0.
-                asyncErrorMessage = ex.Message;
+                asyncErrorMessage = e.Message;
             }
             connection.ChangeState(ConnectionState.Open);
             ScdriverInterop.PostMessageA((HWND__*)windowHandle, msg, 0, 0);
@@ -348,11 +346,8 @@ namespace Obbetec.Data.ObbetecClient
         private static unsafe void ScdriverQueryDoneCallback(void* conn, void* _userData)
         {
             ScdriverInterop.CConnection_ResetConnectionStateCallback(conn, scdriverNative.CONNECTION_EVENT.CONNECTION_EVENT_QUERY_DONE);
-            GCHandle h = (GCHandle)(IntPtr)(*(int*)_userData);
-            ((ObbetecCommand)h.Target).Fire_QueryDone();
-            
-
-            GCHandle handle = (GCHandle)(IntPtr)(*(int*)_userData);       
+            GCHandle handle = (GCHandle)(IntPtr)(*(int*)_userData);
+            ((ObbetecCommand)handle.Target).Fire_QueryDone();
             handle.Free();
             *(int*)_userData = 0;
             ScdriverInterop.delete(_userData);
