@@ -20,7 +20,7 @@ namespace scdriverNative
         {
             set 
             {
-                _DllPath = (void*)value;
+                _DllPath = value;
             }
             get 
             { 

@@ -71,7 +71,7 @@ namespace Obbetec.Data.ObbetecClient
             {
                 ScdriverInterop.CConnection_dtor(*(void**)connection);
                 ScdriverInterop.free(*(void**)connection);
-                ScdriverInterop.free((void*)connection);
+                ScdriverInterop.free(connection);
             }
             sdkConnection = null;
         }
@@ -216,7 +216,7 @@ namespace Obbetec.Data.ObbetecClient
                     finally
                     {
                         if (!valid)
-                            ScdriverInterop.free((void*)connection);
+                            ScdriverInterop.free(connection);
                     }
                     sdkConnection = connection;
                 }
@@ -267,7 +267,7 @@ namespace Obbetec.Data.ObbetecClient
             {
                 ScdriverInterop.CConnection_dtor(*(void**)connection);
                 ScdriverInterop.free(*(void**)connection);
-                ScdriverInterop.free((void*)connection);
+                ScdriverInterop.free(connection);
             }
             sdkConnection = null;
         }

@@ -34,7 +34,7 @@ namespace Obbetec.Data.ObbetecClient
 				// itself. Clearing the pointer makes a second call do nothing.
 				ScdriverInterop.CRecordset_dtor(*(void**)_sdkRecordset);
 				ScdriverInterop.delete(*(void**)_sdkRecordset);
-				ScdriverInterop.delete((void*)_sdkRecordset);
+				ScdriverInterop.delete(_sdkRecordset);
 				sdkRecordset = null;
 			}
 		}
@@ -564,7 +564,7 @@ namespace Obbetec.Data.ObbetecClient
 				{
 					ScdriverInterop.CRecordset_dtor(*(void**)_sdkRecordset);
 					ScdriverInterop.delete(*(void**)_sdkRecordset);
-					ScdriverInterop.delete((void*)_sdkRecordset);
+					ScdriverInterop.delete(_sdkRecordset);
 					sdkRecordset = null;
 				}
 			}

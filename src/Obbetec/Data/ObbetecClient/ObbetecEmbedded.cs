@@ -24,11 +24,11 @@ namespace Obbetec.Data.ObbetecClient
 				if ( ptr != null ) 
 				{
 							
-					Dependency marker = new Dependency();	
+					new Dependency();	
 					sdkEmbedded = ( CEmbeddedDB* ) Marshal.AllocHGlobal ( ScdriverInterop.CEmbeddedDB_GetSize() );
 					*(void**) ptr = sdkEmbedded;
 
-					ScdriverInterop.CEmbeddedDB_ctor( ( void* ) sdkEmbedded );	
+					ScdriverInterop.CEmbeddedDB_ctor( sdkEmbedded );	
 					// From here on, a release reads the object address out of the cell, frees that
 					// block, then frees the cell.
 					sdkEmbedded = ptr;
