@@ -458,7 +458,7 @@ internal partial class ScdriverInterop {
             }
             while (*ptr != 0);
         }
-        return (uint)(int)(ptr - _First);
+        return (uint)(ptr - _First);
     }
 
     internal static unsafe sbyte* CopyChars(sbyte* _First1, uint _Size_in_bytes, sbyte* _First2, uint _Count) {
@@ -641,18 +641,8 @@ internal partial class ScdriverInterop {
         return CFieldStream_GetFieldSize(stream);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsFieldNull(scdriverNative.CFieldStream* stream) {
-        int result;
-        if (CFieldStream_IsNull(stream) == 0)
-        {
-            result = 0;
-        }
-        else
-        {
-            result = 1;
-        }
-        return (byte)result != 0;
+        return CFieldStream_IsNull(stream) != 0;
     }
 
     internal static unsafe void DestroyRecordset(scdriverNative.CRecordset* recordset) {
@@ -660,22 +650,12 @@ internal partial class ScdriverInterop {
         delete(*(void**)recordset);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool IsRecordsetEOF(scdriverNative.CRecordset* recordset) {
-        int result;
-        if (CRecordset_IsEOF(*(void**)recordset) == 0)
-        {
-            result = 0;
-        }
-        else
-        {
-            result = 1;
-        }
-        return (byte)result != 0;
+        return CRecordset_IsEOF(*(void**)recordset) != 0;
     }
 
-    internal static unsafe void GetRecordsetSchemaInfo(scdriverNative.CRecordset* self, int* recordset, long* affected_rows, sbyte* allow_add, sbyte* allow_edit, sbyte* allow_delete) {
-        CRecordset_GetSchemaInfo(*(void**)self, recordset, affected_rows, allow_add, allow_edit, allow_delete);
+    internal static unsafe void GetRecordsetSchemaInfo(scdriverNative.CRecordset* recordset, int* rows, long* affected_rows, sbyte* allow_add, sbyte* allow_edit, sbyte* allow_delete) {
+        CRecordset_GetSchemaInfo(*(void**)recordset, rows, affected_rows, allow_add, allow_edit, allow_delete);
     }
 
     internal static unsafe void* DeleteRecordset(scdriverNative.CRecordset* recordset, uint flags) {
