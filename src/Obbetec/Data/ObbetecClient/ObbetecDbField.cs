@@ -197,15 +197,7 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				// Tests bit 2 (value 4) of vtype. Example: vtype 6 gives 6 >> 2 = 1, so the field
 				// is a primary key; vtype 3 gives 0.
-				byte res = (byte) (((long)((ulong) vtype) >> 2) & 1);
-				if (res != 0)
-				{
-					return true;
-				}
-				else
-				{
-					return false;
-				}
+				return ((vtype >> 2) & 1) != 0;
 			}
 		}
 		
@@ -221,15 +213,7 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				// Tests bit 3 (value 8) of vtype. Example: vtype 12 gives 12 >> 3 = 1, so it is
 				// the partition field.
-				byte res = (byte)(((long)((ulong) vtype) >> 3) & 1);
-				if (res != 0)
-				{
-					return true;
-				}
-				else
-				{
-					return false;
-				}
+				return ((vtype >> 3) & 1) != 0;
 			}
 		}
 		
@@ -267,7 +251,7 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				// The field is visible when bit 1 (value 2) is clear. Example: vtype 4 is visible,
 				// vtype 6 is not.
-				return (((~((long)((ulong) vtype))) & 2) >> 1) != 0;
+				return (vtype & 2) == 0;
 			}
 		}
 		
