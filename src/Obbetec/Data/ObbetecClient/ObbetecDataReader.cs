@@ -142,7 +142,7 @@ namespace Obbetec.Data.ObbetecClient
 			get
 			{
 				// HasRows depends only on recordsetCount, not on how many rows have been read.
-				return (recordsetCount == 0) ? false : true;
+				return recordsetCount != 0;
 			}
 		}
 
@@ -250,20 +250,14 @@ namespace Obbetec.Data.ObbetecClient
 		/// <returns>The number of instances of <see cref="Object"/> in the array.</returns>
 		public override int GetValues(object[] values)
 		{
-			int length = 0;
 			// Copies the smaller of values.Length and FieldCount entries. An empty array returns 0.
 			int count = Math.Min(values.Length, fieldCount);
-			if (0 < count)
+			for (int i = 0; i < count; i++)
 			{
-				do
-				{
-					CheckIndex(length);
-					values[length] = fields[length].Value;
-					length++;
-				}
-				while (length < count);
+				CheckIndex(i);
+				values[i] = fields[i].Value;
 			}
-			return length;
+			return count;
 		}
 
 		/// <summary>
@@ -327,9 +321,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// <returns>The actual number of bytes read.</returns>
 		public override long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
 		{
-			long result, index;
-			int i2;
-			long t, v;
+			long result = 0L;
 
 			CheckIndex(i);
 			if (buffer == null)
@@ -340,29 +332,18 @@ namespace Obbetec.Data.ObbetecClient
 			}
 			// Value must be a byte[]; any other type throws InvalidCastException.
 			byte[] data = (byte[]) fields[i].Value;
-			t = 0L;
-			i2 = 0;
-			result = 0L;
-			if (0 < length)
+			for (long index = fieldOffset; result < length; index++)
 			{
-				index = fieldOffset;
-				do
+				long v = result + bufferOffset;
+				// Copying stops at the end of either the buffer or the data, so the result can
+				// be less than length. Example: with 10 data bytes, fieldOffset 8 and length
+				// 5, only 2 bytes are copied.
+				if (v >= buffer.Length || index >= data.Length)
 				{
-					v = t + bufferOffset;
-					// Copying stops at the end of either the buffer or the data, so the result can
-					// be less than length. Example: with 10 data bytes, fieldOffset 8 and length
-					// 5, only 2 bytes are copied.
-					if (v >= buffer.Length || index >= data.Length)
-					{
-						break;
-					}
-					buffer[(int)v] = data[index];
-					result = result + 1L;
-					t = t + 1L;
-					i2 = i2 + 1;
-					index = index + 1L;
+					break;
 				}
-				while (i2 < length);
+				buffer[(int)v] = data[index];
+				result++;
 			}
 			return result;
 		}
@@ -389,9 +370,7 @@ namespace Obbetec.Data.ObbetecClient
 		/// <returns>The actual number of characters read.</returns>
 		public override long GetChars(int i, long fieldOffset, char[] buffer, int bufferOffset, int length)
 		{
-			long result, index;
-			int i2;
-			long t, v;
+			long result = 0L;
 			
 			CheckIndex(i);
 			if (buffer == null)
@@ -400,28 +379,17 @@ namespace Obbetec.Data.ObbetecClient
 			}
 			// Value must be a char[]; a string value throws InvalidCastException.
 			char[] data = (char[]) fields[i].Value;
-			t = 0L;
-			i2 = 0;
-			result = 0L;
-			if (0 < length)
+			for (long index = fieldOffset; result < length; index++)
 			{
-				index = fieldOffset;
-				do
+				long v = result + bufferOffset;
+				// Same bounds as GetBytes. The count returned is the number of characters
+				// actually copied.
+				if (v >= buffer.Length || index >= data.Length)
 				{
-					v = t + bufferOffset;
-					// Same bounds as GetBytes. The count returned is the number of characters
-					// actually copied.
-					if (v >= buffer.Length || index >= data.Length)
-					{
-						break;
-					}
-					buffer[(int)v] = data[index];
-					result = result + 1L;
-					t = t + 1L;
-					i2 = i2 + 1;
-					index = index + 1L;
+					break;
 				}
-				while (i2 < length);
+				buffer[(int)v] = data[index];
+				result++;
 			}
 			return result;
 		}
@@ -608,51 +576,33 @@ namespace Obbetec.Data.ObbetecClient
 		
 		private unsafe byte[] ReadArrayField(sbyte* data, int size)
 		{
-			int i;
 			// A size of 0 gives an empty array. The caller must ensure that size bytes are
 			// readable at data.
-			byte[] result = (byte[]) Array.CreateInstance(typeof(byte), size);
-			i = 0;
-			if (0 < size)
+			byte[] result = new byte[size];
+			for (int i = 0; i < size; i++)
 			{
-				do
-				{
-					result[i] = (byte) *(data + i);
-					i++;
-				}
-				while (i < size);
+				result[i] = (byte) *(data + i);
 			}
 			return result;
 		}
 		
 		private unsafe Guid ReadGuidField(sbyte* data, int size)
 		{
-			Guid result;
-			byte[] value = ReadArrayField(data, size);
 			// The Guid constructor requires exactly 16 bytes and throws ArgumentException
 			// otherwise.
-			result = new Guid(value);
-			return result;
+			return new Guid(ReadArrayField(data, size));
 		}
 		
 		private int LookupFieldByName(string name, bool sensitive)
 		{
-			int i; 
-
-			i = 0;
-			if (0 < FieldCount)
+			for (int i = 0; i < FieldCount; i++)
 			{
-				do 
+				// The third argument of string.Compare is ignoreCase, so a case-sensitive
+				// lookup passes false.
+				if (string.Compare(fields[i].FieldName, name, !sensitive) == 0)
 				{
-					// The third argument of string.Compare is ignoreCase, so a case-sensitive
-					// lookup passes false.
-					if (string.Compare(fields[i].FieldName, name, !sensitive) == 0)
-					{
-						return i;
-					}
-					i++;
+					return i;
 				}
-				while (i < FieldCount);
 			}
 			return -1;
 		}
