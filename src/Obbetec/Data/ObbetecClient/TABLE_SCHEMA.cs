@@ -39,7 +39,6 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				// Create a new insert command for this table
 				ObbetecParameter _param;
-				ObbetecDbField _fi;
 				String _where = "VALUES(";
 				String _dec = "", _col = "(";
 				String _cmd;
@@ -49,80 +48,75 @@ namespace Obbetec.Data.ObbetecClient
 
 
 				_cmd = String.Format("INSERT INTO {0}.{1}", catalog, table_name);
-				IDictionaryEnumerator di = columns.GetEnumerator();
-				if (di.MoveNext())
+				foreach (ObbetecDbField _fi in columns.Values)
 				{
-					do
+					_ret = false;
+					int _index = command.Parameters.IndexOf(String.Format("p{0}{1}", table_id, ip));
+					if (_index == -1)
 					{
-						_ret = false;
-						int _index = command.Parameters.IndexOf(String.Format("p{0}{1}", table_id, ip));
-						if (_index == -1)
-						{
-							ip++;
-							continue;
-						}
-						_param = command.Parameters[_index];
-						_fi = (ObbetecDbField)di.Value;
-						// _Direction is the working direction for this statement, and the
-						// Direction the caller set is left untouched.
-						_param._Direction = _param.Direction;
+						ip++;
+						continue;
+					}
+					_param = command.Parameters[_index];
+					// _Direction is the working direction for this statement, and the
+					// Direction the caller set is left untouched.
+					_param._Direction = _param.Direction;
 
-						// An InputOutput parameter is a defaulted, non-nullable column. With a
-						// value it is sent as input; with null or DBNull the column is left out so
-						// the server default applies, and it is read back.
-						if (_param._Direction == ParameterDirection.InputOutput)
+					// An InputOutput parameter is a defaulted, non-nullable column. With a
+					// value it is sent as input; with null or DBNull the column is left out so
+					// the server default applies, and it is read back.
+					if (_param._Direction == ParameterDirection.InputOutput)
+					{
+						if (_param.Value == null || _param.Value.GetType() == typeof(DBNull))
 						{
-							if (_param.Value == null || _param.Value.GetType() == typeof(DBNull))
-							{
-								if (_fi.IsDefault == false || _fi.IsNullable == true)
-								{
-									_param._Direction = ParameterDirection.Input;
-								}
-								else
-								{
-									_param._Direction = ParameterDirection.Output;
-									_ret = true;
-								}
-							}
-							else
+							if (_fi.IsDefault == false || _fi.IsNullable == true)
 							{
 								_param._Direction = ParameterDirection.Input;
 							}
-						}
-						// Only visible, non-Blob columns that are sent appear in the column and
-						// VALUES lists. Placeholders are @p + table_id + step, so table 25 at step
-						// 3 gives @p253.
-						if (_fi.Visible == true && _param._Direction != ParameterDirection.Output && _fi.FieldObbetecType != ObbetecDbType.Blob)
-						{
-							// Build the insert query
-							if (first)
-								first = false;
 							else
 							{
-								_col = string.Concat(_col, ",");
-								_where = string.Concat(_where, ",");
-							}
-							_col = string.Concat(_col, string.Concat(string.Concat("[", _fi.BaseName), "]"));
-							_where = string.Concat(_where, String.Format("@p{0}{1}", table_id, ip));
-						}
-						// UniqueIdentifier output is read back with scope_identity(), and
-						// defaulted columns left out are read back with last_row of the base
-						// column.
-						if (_ret == false && (_param._Direction != ParameterDirection.Output || _fi.FieldObbetecType == ObbetecDbType.UniqueIdentifier))
-						{
-							if (_param._Direction == ParameterDirection.Output)
-							{
-								_dec = string.Concat(_dec, String.Format("\nDECLARE @p{0}{1} {2}\nSET @p{0}{1}=scope_identity()\n",
-										table_id, ip, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
+								_param._Direction = ParameterDirection.Output;
+								_ret = true;
 							}
 						}
 						else
 						{
-							_dec = string.Concat(_dec, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
-									table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
+							_param._Direction = ParameterDirection.Input;
 						}
-						ip++;
-					} while (di.MoveNext());
+					}
+					// Only visible, non-Blob columns that are sent appear in the column and
+					// VALUES lists. Placeholders are @p + table_id + step, so table 25 at step
+					// 3 gives @p253.
+					if (_fi.Visible == true && _param._Direction != ParameterDirection.Output && _fi.FieldObbetecType != ObbetecDbType.Blob)
+					{
+						// Build the insert query
+						if (first)
+							first = false;
+						else
+						{
+							_col = string.Concat(_col, ",");
+							_where = string.Concat(_where, ",");
+						}
+						_col = string.Concat(_col, string.Concat(string.Concat("[", _fi.BaseName), "]"));
+						_where = string.Concat(_where, String.Format("@p{0}{1}", table_id, ip));
+					}
+					// UniqueIdentifier output is read back with scope_identity(), and
+					// defaulted columns left out are read back with last_row of the base
+					// column.
+					if (_ret == false && (_param._Direction != ParameterDirection.Output || _fi.FieldObbetecType == ObbetecDbType.UniqueIdentifier))
+					{
+						if (_param._Direction == ParameterDirection.Output)
+						{
+							_dec = string.Concat(_dec, String.Format("\nDECLARE @p{0}{1} {2}\nSET @p{0}{1}=scope_identity()\n",
+									table_id, ip, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
+						}
+					}
+					else
+					{
+						_dec = string.Concat(_dec, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
+								table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
+					}
+					ip++;
 				}
 
 				_cmd = string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(_cmd,
@@ -148,48 +142,41 @@ namespace Obbetec.Data.ObbetecClient
 				}
 
 				int ip = 0;
-				ObbetecDbField _fi;
 				ObbetecParameter param;
 
-				IDictionaryEnumerator di = columns.GetEnumerator();
-				if (di.MoveNext())
+				foreach (ObbetecDbField _fi in columns.Values)
 				{
-					do
+					ParameterDirection direction = ParameterDirection.Input;
+					if (_fi.FieldObbetecType == ObbetecDbType.UniqueIdentifier)
 					{
-						_fi = (ObbetecDbField)di.Value;
-
-						ParameterDirection direction = ParameterDirection.Input;
-						if (_fi.FieldObbetecType == ObbetecDbType.UniqueIdentifier)
+						param = new ObbetecParameter();
+						param.ParameterName = String.Format("p{0}{1}", table_id, ip);
+						param.ObbetecType = _fi.FieldObbetecType;
+						param.Direction = ParameterDirection.Output;
+						param._Direction = param.Direction;
+						param.SourceColumn = _fi.FieldName;
+						param.SourceVersion = DataRowVersion.Current;
+						command.Parameters.Add(param);
+					}
+					else
+					{
+						if (_fi.IsDefault == true && _fi.IsNullable == false)
 						{
-							param = new ObbetecParameter();
-							param.ParameterName = String.Format("p{0}{1}", table_id, ip);
-							param.ObbetecType = _fi.FieldObbetecType;
-							param.Direction = ParameterDirection.Output;
-							param._Direction = param.Direction;
-							param.SourceColumn = _fi.FieldName;
-							param.SourceVersion = DataRowVersion.Current;
-							command.Parameters.Add(param);
+							direction = ParameterDirection.InputOutput;
 						}
-						else
-						{
-							if (_fi.IsDefault == true && _fi.IsNullable == false)
-							{
-								direction = ParameterDirection.InputOutput;
-							}
-						}
-						if (_fi.FieldObbetecType != ObbetecDbType.UniqueIdentifier && _fi.Visible == true && (_fi.FieldObbetecType != ObbetecDbType.Blob))
-						{
-							param = new ObbetecParameter();
-							param.ParameterName = String.Format("p{0}{1}", table_id, ip);
-							param.ObbetecType = _fi.FieldObbetecType;
-							param.Direction = direction;
-							param._Direction = param.Direction;
-							param.SourceColumn = _fi.FieldName;
-							param.SourceVersion = DataRowVersion.Current;
-							command.Parameters.Add(param);
-						}
-						ip++;
-					} while (di.MoveNext());
+					}
+					if (_fi.FieldObbetecType != ObbetecDbType.UniqueIdentifier && _fi.Visible == true && (_fi.FieldObbetecType != ObbetecDbType.Blob))
+					{
+						param = new ObbetecParameter();
+						param.ParameterName = String.Format("p{0}{1}", table_id, ip);
+						param.ObbetecType = _fi.FieldObbetecType;
+						param.Direction = direction;
+						param._Direction = param.Direction;
+						param.SourceColumn = _fi.FieldName;
+						param.SourceVersion = DataRowVersion.Current;
+						command.Parameters.Add(param);
+					}
+					ip++;
 				}
 
 				command.Connection = conn;
@@ -220,40 +207,33 @@ namespace Obbetec.Data.ObbetecClient
 			ObbetecParameter param;
 			String _where = "WHERE";
 			String _cmd;
-			ObbetecDbField _fi;
 			bool first = true;
 
 			_cmd = String.Format("DELETE FROM {0}.{1} ", catalog, table_name);
 
-			IDictionaryEnumerator di = columns.GetEnumerator();
-			if (di.MoveNext())
+			foreach (ObbetecDbField _fi in columns.Values)
 			{
-				do
+				if (_fi.IsPrimaryKey)
 				{
-					_fi = (ObbetecDbField)di.Value;
-
-					if (_fi.IsPrimaryKey)
+					if (first == false)
 					{
-						if (first == false)
-						{
-							_where = string.Concat(_where, " AND ");
-						}
-						else
-							first = false;
-
-						_where = string.Concat(_where, String.Format(" [{0}]=@p{1}{2}", _fi.BaseName, table_id, ip));
-
-						param = new ObbetecParameter();
-						// ip only advances for key columns, so the placeholders are numbered 0, 1,
-						// … in key order.
-						param.ParameterName = String.Format("p{0}{1}", table_id, ip++);
-						param.ObbetecType = _fi.FieldObbetecType;
-						param.Direction = ParameterDirection.Input;
-						param.SourceColumn = _fi.FieldName;
-						param.SourceVersion = DataRowVersion.Original;
-						command.Parameters.Add(param);
+						_where = string.Concat(_where, " AND ");
 					}
-				} while (di.MoveNext());
+					else
+						first = false;
+
+					_where = string.Concat(_where, String.Format(" [{0}]=@p{1}{2}", _fi.BaseName, table_id, ip));
+
+					param = new ObbetecParameter();
+					// ip only advances for key columns, so the placeholders are numbered 0, 1,
+					// … in key order.
+					param.ParameterName = String.Format("p{0}{1}", table_id, ip++);
+					param.ObbetecType = _fi.FieldObbetecType;
+					param.Direction = ParameterDirection.Input;
+					param.SourceColumn = _fi.FieldName;
+					param.SourceVersion = DataRowVersion.Original;
+					command.Parameters.Add(param);
+				}
 			}
 
 			_cmd = string.Concat(string.Concat(_cmd, _where), "\n");
@@ -281,7 +261,6 @@ namespace Obbetec.Data.ObbetecClient
 				command = new ObbetecCommand();
 			}
 
-			ObbetecDbField _fi;
 			int ip = 0;
 			ObbetecParameter param;
 			String _insert = "", _set = "SET\n", _where = "\nWHERE\n", _cmd;
@@ -289,68 +268,62 @@ namespace Obbetec.Data.ObbetecClient
 
 			_cmd = string.Format("UPDATE {0}.{1}\n ", catalog, table_name);
 
-			IDictionaryEnumerator di = columns.GetEnumerator();
-			if (di.MoveNext())
+			foreach (ObbetecDbField _fi in columns.Values)
 			{
-				do
+				if (_fi.Visible == true && _fi.FieldObbetecType != ObbetecDbType.Blob)
 				{
-					_fi = (ObbetecDbField)di.Value;
-
-					if (_fi.Visible == true && _fi.FieldObbetecType != ObbetecDbType.Blob)
+					if (_fi.IsPartitionField != true)
 					{
-						if (_fi.IsPartitionField != true)
-						{
-							if (firstSet == true)
-								firstSet = false; else _set = string.Concat(_set, ",");
+						if (firstSet == true)
+							firstSet = false; else _set = string.Concat(_set, ",");
 
-							_set = string.Concat(_set, String.Format("[{0}]=@p{1}{2}", _fi.BaseName, table_id, ip));
-						}
-
-						param = new ObbetecParameter();
-						param.ParameterName = String.Format("p{0}{1}", table_id, ip);
-						param.ObbetecType = _fi.FieldObbetecType;
-						param.Direction = (_fi.IsPartitionField == true) ? ParameterDirection.Output : ParameterDirection.Input;
-						param.SourceColumn = _fi.FieldName;
-						param.SourceVersion = DataRowVersion.Current;
-						command.Parameters.Add(param);
-
-						if (_fi.IsPartitionField == true)
-						{
-							_insert = string.Concat(_insert, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
-									table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
-						}
-
-						ip++;
+						_set = string.Concat(_set, String.Format("[{0}]=@p{1}{2}", _fi.BaseName, table_id, ip));
 					}
-					if (_fi.IsPrimaryKey)
+
+					param = new ObbetecParameter();
+					param.ParameterName = String.Format("p{0}{1}", table_id, ip);
+					param.ObbetecType = _fi.FieldObbetecType;
+					param.Direction = (_fi.IsPartitionField == true) ? ParameterDirection.Output : ParameterDirection.Input;
+					param.SourceColumn = _fi.FieldName;
+					param.SourceVersion = DataRowVersion.Current;
+					command.Parameters.Add(param);
+
+					if (_fi.IsPartitionField == true)
 					{
-						if (firstWhere == false)
-						{
-							_where = string.Concat(_where, " AND ");
-						}
-						else
-							firstWhere = false;
-
-						_where = string.Concat(_where, String.Format(" [{0}]=@p{1}{2}", _fi.BaseName, table_id, ip));
-
-						param = new ObbetecParameter();
-						param.ParameterName = String.Format("p{0}{1}", table_id, ip);
-						param.ObbetecType = _fi.FieldObbetecType;
-						// A UniqueIdentifier key is InputOutput so its value is refreshed after
-						// the update.
-						param.Direction = _fi.FieldObbetecType != ObbetecDbType.UniqueIdentifier ? ParameterDirection.Input : ParameterDirection.InputOutput;
-						param.SourceColumn = _fi.FieldName;
-						param.SourceVersion = DataRowVersion.Original;
-						command.Parameters.Add(param);
-						if (_fi.FieldObbetecType == ObbetecDbType.UniqueIdentifier)
-						{
-							_insert = string.Concat(_insert, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
-									table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
-						}
-
-						ip++;
+						_insert = string.Concat(_insert, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
+								table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
 					}
-				} while (di.MoveNext());
+
+					ip++;
+				}
+				if (_fi.IsPrimaryKey)
+				{
+					if (firstWhere == false)
+					{
+						_where = string.Concat(_where, " AND ");
+					}
+					else
+						firstWhere = false;
+
+					_where = string.Concat(_where, String.Format(" [{0}]=@p{1}{2}", _fi.BaseName, table_id, ip));
+
+					param = new ObbetecParameter();
+					param.ParameterName = String.Format("p{0}{1}", table_id, ip);
+					param.ObbetecType = _fi.FieldObbetecType;
+					// A UniqueIdentifier key is InputOutput so its value is refreshed after
+					// the update.
+					param.Direction = _fi.FieldObbetecType != ObbetecDbType.UniqueIdentifier ? ParameterDirection.Input : ParameterDirection.InputOutput;
+					param.SourceColumn = _fi.FieldName;
+					param.SourceVersion = DataRowVersion.Original;
+					command.Parameters.Add(param);
+					if (_fi.FieldObbetecType == ObbetecDbType.UniqueIdentifier)
+					{
+						_insert = string.Concat(_insert, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
+								table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
+					}
+
+					ip++;
+				}
 			}
 
 			string _comma = "\n";
@@ -424,85 +397,73 @@ namespace Obbetec.Data.ObbetecClient
 				if (hosting_conn == true)
 					conn.Close();
 
-				if (_reader.Read())
+				while (_reader.Read())
 				{
-					do
+					if (_first == true)
 					{
-						if (_first == true)
+						catalog = _reader.GetString(0);
+						table_name = _reader.GetString(1);
+						string _key = _reader.GetString(2);
+						// An empty key list means no declared key, and the table stays
+						// editable only if a ##rid column flagged as primary key was added.
+						if (_key == "")
 						{
-							catalog = _reader.GetString(0);
-							table_name = _reader.GetString(1);
-							string _key = _reader.GetString(2);
-							// An empty key list means no declared key, and the table stays
-							// editable only if a ##rid column flagged as primary key was added.
-							if (_key == "")
+							// Find for ##rid
+							foreach (ObbetecDbField fi in columns.Values)
 							{
-								// Find for ##rid
-								IDictionaryEnumerator di = columns.GetEnumerator();
-								if (di.MoveNext())
+								if (fi.IsPrimaryKey == true && fi.FieldName == "##rid")
 								{
-									do
-									{
-										ObbetecDbField fi = (ObbetecDbField)di.Value;
-										if (fi.IsPrimaryKey == true && fi.FieldName == "##rid")
-										{
-											fi.BaseName = "##rid";
-											nprimary_keys = 1;
-											break;
-										}
-									} while (di.MoveNext());
+									fi.BaseName = "##rid";
+									nprimary_keys = 1;
+									break;
 								}
-								if (nprimary_keys != 1)
+							}
+							if (nprimary_keys != 1)
+							{
+								read_only = true;
+								_reader.Close();
+								return;
+							}
+						}
+						else
+						{
+							// Split the keys
+							String[] _skeys = _key.Split('|');
+
+							int i = 0;
+							while (i < _skeys.Length && _skeys[i] != "")
+							{
+								ObbetecDbField _dbfield = (ObbetecDbField)columns[((IConvertible)_skeys[i]).ToInt16(null)];
+								if (_dbfield == null || _dbfield.IsPrimaryKey == false)
 								{
 									read_only = true;
 									_reader.Close();
 									return;
 								}
+								++i;
 							}
-							else
-							{
-								// Split the keys
-								String[] _skeys = _key.Split('|');
+							nprimary_keys = i;
+						}
+						_first = false;
+					}
 
-								int i = 0;
-								if (_skeys.Length > 0 && _skeys[i] != "")
-								{
-									do
-									{
-										ObbetecDbField _dbfield = (ObbetecDbField)columns[((IConvertible)_skeys[i]).ToInt16(null)];
-										if (_dbfield == null || _dbfield.IsPrimaryKey == false)
-										{
-											read_only = true;
-											_reader.Close();
-											return;
-										}
-										++i;
-										if (i >= _skeys.Length) break;
-									} while (_skeys[i] != "");
-								}
-								nprimary_keys = i;
-							}
-							_first = false;
-						}
-
-						// Hashtable returns null for a missing key, so columns not added through
-						// AddField go to the check below.
-						ObbetecDbField _field = (ObbetecDbField)columns[_reader.GetInt16(3)];
-						if (_field != null)
-						{
-							_field.BaseName = _reader.GetString(4);
-							_field.IsDefault = _reader.GetInt16(6) == 0 ? false : true;
-							_field.IsNullable = _reader.GetInt16(5) == 0 ? false : true;
-						}
-						else if (_reader.GetInt16(5) == 0 && _reader.GetInt16(6) == 0 && _reader.GetInt16(7) == 0)
-						{
-							/* Some fields of this table does not have a default,
-							 * can't be null or is not auto_increment.
-							 * Insert command is not suported.
-							 */
-							allow_add = false;
-						}
-					} while (_reader.Read());
+					// Hashtable returns null for a missing key, so columns not added through
+					// AddField go to the check below.
+					ObbetecDbField _field = (ObbetecDbField)columns[_reader.GetInt16(3)];
+					if (_field != null)
+					{
+						_field.BaseName = _reader.GetString(4);
+						_field.IsDefault = _reader.GetInt16(6) == 0 ? false : true;
+						_field.IsNullable = _reader.GetInt16(5) == 0 ? false : true;
+					}
+					else if (_reader.GetInt16(5) == 0 && _reader.GetInt16(6) == 0 && _reader.GetInt16(7) == 0)
+					{
+						/* Some fields of this table does not have a default,
+						 * can't be null or is not auto_increment.
+						 * Insert command is not suported.
+						 */
+						allow_add = false;
+					}
 				}
 
 				_reader.Close();
