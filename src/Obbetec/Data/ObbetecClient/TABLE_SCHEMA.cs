@@ -22,9 +22,7 @@ namespace Obbetec.Data.ObbetecClient
 			table_name = null;
 			read_only = false;
 			allow_add = true;
-			// The 64-bit value is read through a long pointer and cast back, so its bit pattern is
-			// kept.
-			table_id = (UInt64)(*(long*)_table_id);
+			table_id = *_table_id;
 			columns = new Hashtable();
 		}
 
@@ -39,7 +37,7 @@ namespace Obbetec.Data.ObbetecClient
 			{
 				// Create a new insert command for this table
 				ObbetecParameter _param;
-				String _where = "VALUES(";
+				String _values = "VALUES(";
 				String _dec = "", _col = "(";
 				String _cmd;
 				int ip = 0;
@@ -95,10 +93,10 @@ namespace Obbetec.Data.ObbetecClient
 						else
 						{
 							_col = string.Concat(_col, ",");
-							_where = string.Concat(_where, ",");
+							_values = string.Concat(_values, ",");
 						}
-						_col = string.Concat(_col, string.Concat(string.Concat("[", _fi.BaseName), "]"));
-						_where = string.Concat(_where, String.Format("@p{0}{1}", table_id, ip));
+						_col = string.Concat(_col, "[", _fi.BaseName, "]");
+						_values = string.Concat(_values, String.Format("@p{0}{1}", table_id, ip));
 					}
 					// UniqueIdentifier output is read back with scope_identity(), and
 					// defaulted columns left out are read back with last_row of the base
@@ -119,8 +117,7 @@ namespace Obbetec.Data.ObbetecClient
 					ip++;
 				}
 
-				_cmd = string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(_cmd,
-						_col), ") "), _where), ") \n"), _dec);
+				_cmd = string.Concat(_cmd, _col, ") ", _values, ") \n", _dec);
 
 				// Appended to the existing text, which PrepareInsertCommand leaves empty.
 				command.CommandText = string.Concat(command.CommandText, _cmd);
@@ -236,7 +233,7 @@ namespace Obbetec.Data.ObbetecClient
 				}
 			}
 
-			_cmd = string.Concat(string.Concat(_cmd, _where), "\n");
+			_cmd = string.Concat(_cmd, _where, "\n");
 
 			command.Connection = conn;
 			command.CommandText = string.Concat(command.CommandText, _cmd);
@@ -263,7 +260,7 @@ namespace Obbetec.Data.ObbetecClient
 
 			int ip = 0;
 			ObbetecParameter param;
-			String _insert = "", _set = "SET\n", _where = "\nWHERE\n", _cmd;
+			String _dec = "", _set = "SET\n", _where = "\nWHERE\n", _cmd;
 			bool firstSet = true, firstWhere = true;
 
 			_cmd = string.Format("UPDATE {0}.{1}\n ", catalog, table_name);
@@ -290,7 +287,7 @@ namespace Obbetec.Data.ObbetecClient
 
 					if (_fi.IsPartitionField == true)
 					{
-						_insert = string.Concat(_insert, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
+						_dec = string.Concat(_dec, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
 								table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
 					}
 
@@ -318,7 +315,7 @@ namespace Obbetec.Data.ObbetecClient
 					command.Parameters.Add(param);
 					if (_fi.FieldObbetecType == ObbetecDbType.UniqueIdentifier)
 					{
-						_insert = string.Concat(_insert, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
+						_dec = string.Concat(_dec, String.Format("\nDECLARE @p{0}{1} {3}\nSET @p{0}{1}=last_row({2})\n",
 								table_id, ip, _fi.BaseName, TypeConverter.GetObbetecDBType(_fi.FieldObbetecType)));
 					}
 
@@ -326,8 +323,7 @@ namespace Obbetec.Data.ObbetecClient
 				}
 			}
 
-			string _comma = "\n";
-			_cmd = string.Concat(string.Concat(string.Concat(string.Concat(string.Concat(_cmd, _set), _where), _comma), _insert), _comma);
+			_cmd = string.Concat(_cmd, _set, _where, "\n", _dec, "\n");
 
 			command.Connection = conn;
 			command.CommandText = string.Concat(command.CommandText, _cmd);
@@ -453,8 +449,8 @@ namespace Obbetec.Data.ObbetecClient
 					if (_field != null)
 					{
 						_field.BaseName = _reader.GetString(4);
-						_field.IsDefault = _reader.GetInt16(6) == 0 ? false : true;
-						_field.IsNullable = _reader.GetInt16(5) == 0 ? false : true;
+						_field.IsDefault = _reader.GetInt16(6) != 0;
+						_field.IsNullable = _reader.GetInt16(5) != 0;
 					}
 					else if (_reader.GetInt16(5) == 0 && _reader.GetInt16(6) == 0 && _reader.GetInt16(7) == 0)
 					{
@@ -468,6 +464,6 @@ namespace Obbetec.Data.ObbetecClient
 
 				_reader.Close();
 			}
-}
+		}
 	}
 }
