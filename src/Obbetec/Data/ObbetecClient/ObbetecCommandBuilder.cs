@@ -32,19 +32,13 @@ namespace Obbetec.Data.ObbetecClient
 		
 		public void MakeInsert ( ObbetecCommand cmd )
 		{
-			IDictionaryEnumerator myEnumerator = tables.GetEnumerator();
 			// Text is reset before each table's MakeInsert works on cmd in turn; table order is
 			// the Hashtable's, which is not defined.
 			cmd.CommandText = "";
 
-			if ( myEnumerator.MoveNext() )
+			foreach ( TABLE_SCHEMA t in tables.Values )
 			{
-				do 
-				{
-					TABLE_SCHEMA t = (TABLE_SCHEMA) myEnumerator.Value;
-					t.MakeInsert ( cmd );
-				}
-				while ( myEnumerator.MoveNext() );
+				t.MakeInsert ( cmd );
 			}
 		}
 
@@ -52,18 +46,11 @@ namespace Obbetec.Data.ObbetecClient
 		public ObbetecCommand PrepareInsertCommand()
 		{
 			ObbetecCommand cmd = null;
-			IDictionaryEnumerator myEnumerator = tables.GetEnumerator();
-								
-			if ( myEnumerator.MoveNext() )
+			foreach ( TABLE_SCHEMA t in tables.Values )
 			{
-			  do 
-			  {
-				 TABLE_SCHEMA t = (TABLE_SCHEMA) myEnumerator.Value;
-				 // Each table gets the command built so far and returns the one to carry on with;
-				 // the first table gets null.
-				 cmd = t.PrepareInsertCommand ( command.Connection, cmd );
-			  }
-			  while ( myEnumerator.MoveNext() );
+				// Each table gets the command built so far and returns the one to carry on with;
+				// the first table gets null.
+				cmd = t.PrepareInsertCommand ( command.Connection, cmd );
 			}
 					
 			// Needs at least one table: with none, cmd is still null here.
@@ -74,16 +61,9 @@ namespace Obbetec.Data.ObbetecClient
 		public ObbetecCommand MakeDeleteCommand()
 		{
 			ObbetecCommand cmd = null;
-			IDictionaryEnumerator myEnumerator = tables.GetEnumerator();
-								
-			if ( myEnumerator.MoveNext() )
+			foreach ( TABLE_SCHEMA t in tables.Values )
 			{
-			  do 
-			  {
-				 TABLE_SCHEMA t = (TABLE_SCHEMA) myEnumerator.Value;
-				 cmd = t.MakeDeleteCommand ( command.Connection, cmd );
-			  }
-			  while ( myEnumerator.MoveNext() );
+				cmd = t.MakeDeleteCommand ( command.Connection, cmd );
 			}
 						
 			// Null when there are no tables.
@@ -94,16 +74,9 @@ namespace Obbetec.Data.ObbetecClient
 		public ObbetecCommand MakeUpdateCommand()
 		{
 			ObbetecCommand cmd = null;
-			IDictionaryEnumerator myEnumerator = tables.GetEnumerator();
-								
-			if ( myEnumerator.MoveNext() )
+			foreach ( TABLE_SCHEMA t in tables.Values )
 			{
-			  do 
-			  {
-				 TABLE_SCHEMA t = (TABLE_SCHEMA) myEnumerator.Value;
-				 cmd = t.MakeUpdateCommand ( command.Connection, cmd );
-			  }
-			  while ( myEnumerator.MoveNext() );
+				cmd = t.MakeUpdateCommand ( command.Connection, cmd );
 			}
 						
 			// Null when there are no tables.
