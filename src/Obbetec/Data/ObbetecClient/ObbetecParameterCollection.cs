@@ -59,7 +59,7 @@ namespace Obbetec.Data.ObbetecClient
 
         public override bool Contains(string name)
         {
-            return (IndexOf(name) == -1 ? false : true);
+            return (IndexOf(name) != -1);
         }
 
         public virtual int IndexOf(ObbetecParameter name)
@@ -78,9 +78,8 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         public override int IndexOf(string name)
         {
-            int _index = 0;
-            for (int _p_index = 0; _p_index < parameters.Count; _p_index++, _index++)
-                if (((ObbetecParameter)parameters[_p_index]).ParameterName == name) return (_index);
+            for (int _index = 0; _index < parameters.Count; _index++)
+                if (((ObbetecParameter)parameters[_index]).ParameterName == name) return (_index);
             return (-1);
         }
 
@@ -116,17 +115,17 @@ namespace Obbetec.Data.ObbetecClient
 
         public override IEnumerator GetEnumerator()
         {
-            return ((IEnumerator)parameters.GetEnumerator());
+            return (parameters.GetEnumerator());
         }
 
         protected override DbParameter GetParameter(int index)
         {
-            return ((DbParameter)this[index]);
+            return (this[index]);
         }
 
         protected override DbParameter GetParameter(string parameterName)
         {
-            return ((DbParameter)this[parameterName]);
+            return (this[parameterName]);
         }
 
         protected override void SetParameter(string parameterName, DbParameter value)
@@ -176,13 +175,9 @@ namespace Obbetec.Data.ObbetecClient
         /// </summary>
         public override void AddRange(Array arr)
         {
-            IEnumerator ie = arr.GetEnumerator();
-            if (ie.MoveNext())
+            foreach (object o in arr)
             {
-                do
-                {
-                    Add(ie.Current);
-                } while (ie.MoveNext());
+                Add(o);
             }
         }
 
