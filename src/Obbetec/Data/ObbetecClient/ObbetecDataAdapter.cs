@@ -123,7 +123,7 @@ namespace Obbetec.Data.ObbetecClient
 					this.DisposeCommands();
 					if (builder != null)
 					{
-						((IDisposable)builder).Dispose();
+						builder.Dispose();
 					}
 				}
 				finally
@@ -236,7 +236,7 @@ namespace Obbetec.Data.ObbetecClient
 				// rebuilt on the next Update.
 				if (builder != null)
 				{
-					((IDisposable)builder).Dispose();
+					builder.Dispose();
 				}
 				builder = null;
 				base.SelectCommand = value;
@@ -253,29 +253,23 @@ namespace Obbetec.Data.ObbetecClient
 
 		private void SetColumnStyle(DataTable dataTable, ObbetecDataReader reader)
 		{
-			int i = 0;
-			if (0 < reader.FieldCount)
+			for (int i = 0; i < reader.FieldCount; i++)
 			{
-				do
+				// Columns at or beyond VisibleFieldCount are hidden. This relies on the
+				// table's column order matching the reader's field order.
+				if (i >= reader.VisibleFieldCount)
 				{
-					// Columns at or beyond VisibleFieldCount are hidden. This relies on the
-					// table's column order matching the reader's field order.
-					if (i >= reader.VisibleFieldCount)
-					{
-						dataTable.Columns[i].ColumnMapping = MappingType.Hidden;
-					}
-					else
-					{
-						// A TableOrdinal of UInt64.MaxValue marks a field with no base table,
-						// which therefore cannot be written back.
-						if (reader.Fields[i].TableOrdinal == UInt64.MaxValue)
-						{
-							dataTable.Columns[i].ReadOnly = true;
-						}
-					}
-					i++;
+					dataTable.Columns[i].ColumnMapping = MappingType.Hidden;
 				}
-				while (i < reader.FieldCount);
+				else
+				{
+					// A TableOrdinal of UInt64.MaxValue marks a field with no base table,
+					// which therefore cannot be written back.
+					if (reader.Fields[i].TableOrdinal == UInt64.MaxValue)
+					{
+						dataTable.Columns[i].ReadOnly = true;
+					}
+				}
 			}
 			// The default view permits only the operations the reader reports as allowed.
 			dataTable.DefaultView.AllowNew = reader.AllowAdd;
