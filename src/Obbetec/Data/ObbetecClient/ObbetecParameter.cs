@@ -32,7 +32,7 @@ namespace Obbetec.Data.ObbetecClient
 
 			_size = size;
 			_direction = direction;
-			_or_direction = direction;
+			_originalDirection = direction;
 			_isNullable = isNullable;
 			_precision = precision;
 			_scale = scale;
@@ -308,11 +308,11 @@ namespace Obbetec.Data.ObbetecClient
 		{
 			get
 			{
-				return _or_direction;
+				return _originalDirection;
 			}
 			set
 			{
-				_or_direction = value;
+				_originalDirection = value;
 			}
 		}
 		
@@ -326,7 +326,7 @@ namespace Obbetec.Data.ObbetecClient
 			_size = 0;
 			_srcColumn = string.Empty;
 			_direction = ParameterDirection.Input;
-			_or_direction = ParameterDirection.Input;
+			_originalDirection = ParameterDirection.Input;
 			_isNullable = false;
 			_precision = 0;
 			_scale = 0;
@@ -340,7 +340,7 @@ namespace Obbetec.Data.ObbetecClient
 		private int _size;
 		private string _srcColumn;
 		private ParameterDirection _direction;
-		private ParameterDirection _or_direction;
+		private ParameterDirection _originalDirection;
 		private bool _isNullable;
 		private byte _precision;
 		private byte _scale;
