@@ -3,7 +3,7 @@
  * the server it talks to. The "server" runs in this process and hands the SQL to SQLite; its data
  * lives in $SCDRIVER_DATA (else ./scdriver-data), the catalog "main" in main.db there.
  * Only the driver members that Obbetec.Data calls are here; Obbetec.Data.dll.config maps the
- * driver's decorated entry point names onto these functions (see ../shared/design.md).
+ * driver's decorated entry point names onto these functions.
  */
 #include <ctype.h>
 #include <pthread.h>
@@ -42,7 +42,7 @@ static void fail(const char *format, ...)
     va_end(args);
 }
 
-/* ---- values, encoded by type as design.md's table says ---- */
+/* ---- values, each type in its own encoding ---- */
 
 typedef struct value {
     int type, is_null, size;

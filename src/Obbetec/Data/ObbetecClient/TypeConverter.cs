@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Obbetec.Data.ObbetecClient
 {
-    // Converts between C# types and native 
+    // Converts between C# types and the driver's native values
     public class TypeConverter
     {
         /// <summary>
@@ -46,7 +46,7 @@ namespace Obbetec.Data.ObbetecClient
         }
 
         /// <summary>
-        /// Copies a byte array into a buffer from scdriver_malloc and writes its length to size.
+        /// Copies a byte array into a buffer from malloc and writes its length to size.
         /// The buffer is returned, not freed here. A null value throws NullReferenceException at
         /// GetType.
         /// </summary>
