@@ -540,8 +540,8 @@ internal partial class ScdriverInterop {
         // The pointer is a GCHandle made by CreateConnectionWrapper. Freeing it lets the command
         // be collected, and the slot is nulled so the handle can't be freed twice.
         IntPtr intPtr = new IntPtr(*(void**)wrapper);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        gCHandle.Free();
+        GCHandle handle = (GCHandle)intPtr;
+        handle.Free();
         *(void**)wrapper = null;
         // Bit 0 of flags asks for the wrapper's own memory to be freed as well, on top of
         // releasing what it holds.
@@ -554,15 +554,15 @@ internal partial class ScdriverInterop {
 
     internal static unsafe void DestroyConnectionWrapper(Obbetec.Data.ObbetecClient.ConnectionWrapper* wrapper) {
         IntPtr intPtr = new IntPtr(*(void**)wrapper);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        gCHandle.Free();
+        GCHandle handle = (GCHandle)intPtr;
+        handle.Free();
         *(void**)wrapper = null;
     }
 
     internal static unsafe scdriverNative.CONNECTION_STATE_CALLBACK GetCallback(CallbackRoot* root) {
         IntPtr intPtr = new IntPtr(*(void**)root);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        return (scdriverNative.CONNECTION_STATE_CALLBACK)gCHandle.Target;
+        GCHandle handle = (GCHandle)intPtr;
+        return (scdriverNative.CONNECTION_STATE_CALLBACK)handle.Target;
     }
 
     internal static unsafe CommandRoot* CreateCommandRoot(CommandRoot* root, Obbetec.Data.ObbetecClient.ObbetecCommand command) {
@@ -575,15 +575,15 @@ internal partial class ScdriverInterop {
     internal static unsafe void DestroyCommandRoot(CommandRoot* root)
     {
         IntPtr intPtr = new IntPtr(*(void**)root);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        gCHandle.Free();
+        GCHandle handle = (GCHandle)intPtr;
+        handle.Free();
         *(void**)root = null;
     }
 
     internal static unsafe Obbetec.Data.ObbetecClient.ObbetecCommand GetCommand(CommandRoot* root) {
         IntPtr intPtr = new IntPtr(*(void**)root);
-        GCHandle gCHandle = (GCHandle)intPtr;
-        return (Obbetec.Data.ObbetecClient.ObbetecCommand)gCHandle.Target;
+        GCHandle handle = (GCHandle)intPtr;
+        return (Obbetec.Data.ObbetecClient.ObbetecCommand)handle.Target;
     }
 
     internal static unsafe scdriverNative.CConnection* CreateConnection(scdriverNative.CConnection* connection) {

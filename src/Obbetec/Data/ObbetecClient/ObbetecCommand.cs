@@ -207,13 +207,13 @@ namespace Obbetec.Data.ObbetecClient
         }
 
         /// <summary>
-        /// The reader is closed after the count is read; the long count is cast to int.
+        /// The reader is closed after the count is read.
         /// </summary>
         public override int ExecuteNonQuery()
         {
-            long cnt = _Execute(false).RecordsAffected;
+            int cnt = _Execute(false).RecordsAffected;
             CloseReader();
-            return (int)cnt;
+            return cnt;
         }
 
         /// <summary>
