@@ -8,7 +8,7 @@ internal partial class ScdriverInterop {
 
     // FIELD_INFO's copy constructor: the record is copied whole.
     internal static unsafe void CopyFieldInfo(FIELD_INFO* target, FIELD_INFO* source) {
-        Buffer.MemoryCopy(source, target, 172, 172);
+        Buffer.MemoryCopy(source, target, sizeof(FIELD_INFO), sizeof(FIELD_INFO));
     }
 
     // CFieldStream's destructor: the stream's storage belongs to its recordset, so nothing is
